@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Image file format choice, TGA or JPG.
+/// </summary>
+[Serializable]
+public enum IMGFormat
+{
+    Tga,
+    Jpg
+}

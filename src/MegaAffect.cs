@@ -1,0 +1,17 @@
+using System;
+
+/// <summary>
+/// Axis combination affected, with None for no axis.
+/// </summary>
+[Serializable]
+public enum MegaAffect
+{
+    X,
+    Y,
+    Z,
+    XY,
+    XZ,
+    YZ,
+    XYZ,
+    None
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Blend mode: replace the current value or add to it.
+/// </summary>
+[Serializable]
+public enum MegaBlendAnimMode
+{
+    Replace,
+    Additive
+}

@@ -65,6 +65,7 @@ public class NutManager : MonoBehaviour {
 		float zRotation = shooter.GetComponent<Animation>()["Move"].normalizedTime*60 / 0.5f;
 		nut.transform.localEulerAngles = (Vector3.up*yRotation + Vector3.forward*zRotation);
 		nut.SetActive(true);
+		nutsInGame++;
 		// The force is applied along the nut's rotated local x axis, so the y flip of 180 degrees
 		// fires it to the left.
 		nut.GetComponent<Rigidbody>().AddRelativeForce(Vector3.right*nutVelocity);
@@ -84,7 +85,6 @@ public class NutManager : MonoBehaviour {
 		// again.
 		nut.GetComponent<Rigidbody>().velocity = Vector3.zero;
 		nut.SetActive(false);
-		// nutsInGame is never incremented in the shown code.
 		nutsInGame--;
 	}
 	

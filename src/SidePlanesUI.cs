@@ -67,7 +67,7 @@ public class SidePlanesUI : MonoBehaviour
 		OnMyLevelWasLoaded(scene2.buildIndex);
 	}
 
-	void Destroy()
+	void OnDestroy()
 	{
 		// remove delegate listener 
 		SceneManager.activeSceneChanged -= OnSceneWasSwitched;

@@ -12,9 +12,23 @@ static class Host
 	/// <summary>Starts a fresh player and loads one scene that the builder makes.</summary>
 	public static void Scene(Action build, Player.Settings settings = null)
 	{
+		FreshStatics();
+		if (AdServer.Base == null) AdServer.Unreachable();
 		Player.Start(settings);
 		Player.AddScene("Level", build);
 		Player.LoadScene(0);
+	}
+
+	/// <summary>The game's static fields as a new process has them (the tests share one process).</summary>
+	public static void FreshStatics()
+	{
+		foreach (Type t in typeof(GameManager).Assembly.GetTypes())
+		{
+			if (t.IsGenericTypeDefinition) continue;
+			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (!f.IsLiteral && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			t.TypeInitializer?.Invoke(null, null);
+		}
 	}
 
 	/// <summary>A camera tagged MainCamera looking along +Z from z = -10.</summary>

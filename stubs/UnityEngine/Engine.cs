@@ -52,7 +52,7 @@ namespace UnityEngine
 				if (go.destroyed || activeOnly && !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) yield return go;
 				foreach (Component c in go.Live.ToList())
-					if (type.IsInstanceOfType(c) && (!activeOnly || !(c is Behaviour b) || b.enabled)) yield return c;
+					if (type.IsInstanceOfType(c)) yield return c;
 			}
 		}
 

@@ -50,7 +50,15 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object[] FindObjectsOfType(Type type) => Engine.FindAll(type, true).ToArray();
+		/// <summary>As the engine does, the array is of the asked type, so "FindObjectsOfType(typeof(T)) as T[]" works.</summary>
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			Object[] found = Engine.FindAll(type, true).ToArray();
+			if (!typeof(Object).IsAssignableFrom(type)) return found;
+			var typed = (Object[])Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return typed;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindAll(typeof(T), true).Cast<T>().ToArray();
 	}
 
@@ -98,6 +106,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			if (type == typeof(RectTransform)) return ToRectTransform();
 			var c = (Component)Activator.CreateInstance(type, true);
 			if (c is MonoBehaviour) Engine.Serialized(c);
 			Attach(c);
@@ -105,6 +114,20 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+		/// <summary>As the engine does for UI objects: a RectTransform takes the Transform's place, keeping parent, children and pose.</summary>
+		RectTransform ToRectTransform()
+		{
+			if (transformValue is RectTransform existing) return existing;
+			Transform t = transformValue;
+			var rt = new RectTransform { localPosition = t.localPosition, localRotation = t.localRotation, localScale = t.localScale, parentValue = t.parentValue };
+			if (t.parentValue != null) t.parentValue.children[t.parentValue.children.IndexOf(t)] = rt;
+			foreach (Transform child in t.children) { child.parentValue = rt; rt.children.Add(child); }
+			components[components.IndexOf(t)] = rt;
+			rt.gameObjectValue = this; rt.name = name;
+			transformValue = rt;
+			return rt;
+		}
 
 		internal IEnumerable<Component> Live => components.Where(c => !c.destroyed);
 		public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);

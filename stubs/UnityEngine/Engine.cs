@@ -406,7 +406,6 @@ namespace UnityEngine
 				case WaitForSeconds _: return Time.time >= c.WaitUntil - 1e-5f;
 				case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= c.WaitUntil - 1e-5f;
 				case WaitForEndOfFrame _: return endOfFrame;
-				case WaitForFixedUpdate _: return inFixedStep;
 				case Coroutine other: return other.Done;
 				case CustomYieldInstruction custom: return !custom.keepWaiting;
 				case AsyncOperation op: return op.isDone;
@@ -437,7 +436,6 @@ namespace UnityEngine
 					inFixedStep = true;
 					foreach (MonoBehaviour mb in Behaviours()) if (mb.started && !mb.destroyed && mb.gameObject.activeInHierarchy && mb.enabled) Call(mb, "FixedUpdate");
 					PhysicsStep?.Invoke(Time.fixedDeltaTime);
-					RunCoroutines(c => c.Waiting is WaitForFixedUpdate);
 					inFixedStep = false;
 				}
 			}
@@ -449,7 +447,7 @@ namespace UnityEngine
 				if (!mb.started) { mb.started = true; Call(mb, "Start"); }
 				else Call(mb, "Update");
 			}
-			RunCoroutines(c => !(c.Waiting is WaitForEndOfFrame || c.Waiting is WaitForFixedUpdate));
+			RunCoroutines(c => !(c.Waiting is WaitForEndOfFrame));
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && !mb.destroyed && mb.gameObject.activeInHierarchy && mb.enabled) Call(mb, "LateUpdate");
 			GUI.Frame(Behaviours().Where(b => b.started && Has(b, "OnGUI")).ToList());
 			endOfFrame = true;

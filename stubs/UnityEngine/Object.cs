@@ -11,7 +11,6 @@ namespace UnityEngine
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 	public enum Space { World, Self }
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -19,10 +18,8 @@ namespace UnityEngine
 		int id = nextId++;
 		string objectName;
 		internal bool destroyed;
-		public HideFlags hideFlags;
 
 		public virtual string name { get => objectName; set => objectName = value; }
-		public int GetInstanceID() => id;
 		internal void NewId() => id = nextId++;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override int GetHashCode() => id;
@@ -91,7 +88,6 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public bool activeSelf => activeSelfValue;
 		public bool activeInHierarchy => activeSelfValue && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-		public bool isStatic;
 		public override string name { get => base.name; set { base.name = value; if (components != null) foreach (var c in components) c.name = value; } }
 
 		public void SetActive(bool value)
@@ -101,8 +97,6 @@ namespace UnityEngine
 			activeSelfValue = value;
 			if (before != activeInHierarchy) Engine.ActivationChanged(this, !before);
 		}
-
-		public bool CompareTag(string t) => tag == t;
 
 		public Component AddComponent(Type type)
 		{
@@ -132,18 +126,12 @@ namespace UnityEngine
 		internal IEnumerable<Component> Live => components.Where(c => !c.destroyed);
 		public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);
 		public T GetComponent<T>() => Live.OfType<T>().FirstOrDefault();
-		public Component GetComponent(string type) => Live.FirstOrDefault(c => c.GetType().Name == type);
 		public Component[] GetComponents(Type type) => Live.Where(type.IsInstanceOfType).ToArray();
 		public T[] GetComponents<T>() => Live.OfType<T>().ToArray();
 		public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 		public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
 			Engine.Subtree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.Live.OfType<T>()).ToArray();
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-			return default;
-		}
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
@@ -154,10 +142,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject g in Engine.Subtree(this).ToList()) if (g.activeInHierarchy) Engine.Send(g, methodName, value, value != null, false);
-		}
 
 		public static GameObject Find(string name)
 		{
@@ -166,13 +150,11 @@ namespace UnityEngine
 			return Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 		}
 		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			var go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
 			go.AddComponent<MeshRenderer>();
 			if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>(); else go.AddComponent<BoxCollider>();
 			return go;
@@ -187,19 +169,15 @@ namespace UnityEngine
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(string type) => gameObject.GetComponent(type);
 		public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 		public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-		public bool CompareTag(string t) => gameObject.tag == t;
 		public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
 		public void SendMessage(string methodName, SendMessageOptions options) => gameObject.SendMessage(methodName, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => gameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.BroadcastMessage(methodName, value, options);
 
 		/// <summary>Called on a copy made by Instantiate, to give it its own inner state.</summary>
 		internal virtual void Cloned() { }
@@ -228,21 +206,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine(string methodName) => Engine.StartCoroutine(this, (IEnumerator)Engine.Invoke(this, methodName, null, false, false), methodName);
-		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.Root == routine);
-		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
-		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.Method == methodName);
 		public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
-
-		public void Invoke(string methodName, float time) => Engine.StartCoroutine(this, Later(methodName, time, -1));
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.StartCoroutine(this, Later(methodName, time, repeatRate));
-		public void CancelInvoke() => Engine.StopCoroutines(this, c => c.Method != null && c.Method.StartsWith("Invoke:"));
-		IEnumerator Later(string methodName, float time, float repeat)
-		{
-			yield return new WaitForSeconds(time);
-			do { Engine.Invoke(this, methodName, null, false); if (repeat >= 0) yield return new WaitForSeconds(repeat); } while (repeat >= 0);
-		}
-
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -297,10 +261,6 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
 		public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
-		public void Translate(Vector3 v, Space space = Space.Self) => position += space == Space.Self ? rotation * v : v;
 		public void Rotate(Vector3 eulers, Space space = Space.Self)
 		{
 			Quaternion q = Quaternion.Euler(eulers);
@@ -327,12 +287,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) => Find(path);
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in children.ToList()) c.SetParent(null); }
-		public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
-		public void SetAsLastSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Add(this); } }
-		public void SetAsFirstSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Insert(0, this); } }
 	}
 
 	public class RectTransform : Transform
@@ -340,9 +294,6 @@ namespace UnityEngine
 		public Vector2 anchoredPosition, sizeDelta, anchorMin, anchorMax, pivot = new Vector2(0.5f, 0.5f);
 		public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
 	}
-
-	/// <summary>Marks a prefab's mesh; nothing is drawn.</summary>
-	public class MeshFilter : Component { }
 
 	public class Coroutine : YieldInstruction
 	{
@@ -360,7 +311,6 @@ namespace UnityEngine
 	public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public class WaitForSecondsRealtime : YieldInstruction { internal readonly float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -373,11 +323,5 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
 	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 }

@@ -63,8 +63,6 @@ namespace UnityEngine
 		}
 		public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => AddTorque(transform.rotation * t, mode);
 		public void Sleep() { sleeping = true; v = angularVelocity = Vector3.zero; }
-		public bool IsSleeping() => sleeping;
-		public void WakeUp() => sleeping = false;
 
 		/// <summary>One fixed step: the forces added since the last one, gravity, drag, then the move.</summary>
 		internal void Step(float dt)
@@ -89,7 +87,14 @@ namespace UnityEngine
 
 		public Collider() { Physics.Hook(); }
 
-		public Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>();
+		public Rigidbody attachedRigidbody
+		{
+			get
+			{
+				for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.gameObject.GetComponent<Rigidbody>(); if (r) return r; }
+				return null;
+			}
+		}
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 		internal bool Alive => !destroyed && enabled && gameObject && gameObject.activeInHierarchy;
 	}

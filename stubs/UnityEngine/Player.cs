@@ -67,7 +67,7 @@ namespace UnityEngine
 			Directory.CreateDirectory(settings.persistentDataPath);
 			Engine.Clear();
 			scenes.Clear(); opened.Clear(); log.Clear(); rays.Clear(); analytics.Clear(); clicks.Clear(); touchQueue.Clear(); keyQueue.Clear();
-			Input.current = new Touch[0]; Input.down.Clear(); Input.up.Clear(); Input.held.Clear();
+			Input.current = new Touch[0]; Input.down.Clear(); Input.up.Clear();
 			Time.now = Time.delta = Time.real = Time.levelLoad = 0; Time.frames = 0; Time.scale = 1; Time.fixedDeltaTime = 0.02f;
 			Random.InitState(settings.seed);
 			QualitySettings.level = 3;
@@ -146,8 +146,8 @@ namespace UnityEngine
 			Input.current = touchQueue.Count > 0 ? touchQueue[0].ToArray() : new Touch[0];
 			if (touchQueue.Count > 0) touchQueue.RemoveAt(0);
 			Input.down.Clear(); Input.up.Clear();
-			foreach (var k in keyQueue.Where(k => k.frame == Time.frames)) { Input.down.Add(k.key); Input.held.Add(k.key); }
-			foreach (var k in keyQueue.Where(k => k.frame == Time.frames - 1)) { Input.up.Add(k.key); Input.held.Remove(k.key); }
+			foreach (var k in keyQueue.Where(k => k.frame == Time.frames)) Input.down.Add(k.key);
+			foreach (var k in keyQueue.Where(k => k.frame == Time.frames - 1)) Input.up.Add(k.key);
 			keyQueue.RemoveAll(k => k.frame < Time.frames);
 			Engine.Frame();
 			clicks.Clear();

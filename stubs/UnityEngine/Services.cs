@@ -31,11 +31,9 @@ namespace UnityEngine
 		internal static int frames;
 		public static float time => now;
 		public static float deltaTime => Engine.inFixedStep ? fixedDeltaTime : delta * scale;
-		public static float unscaledDeltaTime => delta;
 		public static float smoothDeltaTime => delta * scale;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float realtimeSinceStartup => real;
-		public static float unscaledTime => real;
 		public static float timeSinceLevelLoad => now - levelLoad;
 		public static int frameCount => frames;
 		public static float timeScale { get => scale; set => scale = Math.Max(0, value); }
@@ -49,11 +47,7 @@ namespace UnityEngine
 		public static string identifier => Player.settings.bundleIdentifier;
 		public static NetworkReachability internetReachability => Player.settings.internetReachability;
 		public static string persistentDataPath => Player.settings.persistentDataPath;
-		public static bool isEditor => platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static void OpenURL(string url) => Player.opened.Add(url);
 		public static void Quit() => Player.quitAsked = true;
@@ -105,7 +99,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public float deltaTime;
 		public int tapCount;
@@ -115,17 +108,13 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static Touch[] current = new Touch[0];
-		internal static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
+		internal static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		public static Touch[] touches => (Touch[])current.Clone();
 		public static int touchCount => current.Length;
 		public static Touch GetTouch(int index) => current[index];
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-		public static bool GetKey(KeyCode key) => held.Contains(key);
 		public static Vector3 mousePosition { get; internal set; }
-		public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
-		public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
-		public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
 	}
 
 	public static class Debug
@@ -165,7 +154,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		public static bool HasKey(string key) => values.ContainsKey(key);
 		public static void DeleteKey(string key) => values.Remove(key);
-		public static void DeleteAll() => values.Clear();
 	}
 
 	public class TextAsset : Object
@@ -210,13 +198,10 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
-
 	public struct Scene
 	{
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
-		public bool IsValid() => name != null;
 	}
 
 	public static class SceneManager
@@ -224,11 +209,9 @@ namespace UnityEngine.SceneManagement
 		internal static Scene active = new Scene { name = "", buildIndex = -1 };
 		internal static readonly List<AsyncOperation> pending = new List<AsyncOperation>();
 		public static event Events.UnityAction<Scene, Scene> activeSceneChanged;
-		public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		internal static void ClearEvents() { activeSceneChanged = null; sceneLoaded = null; }
+		internal static void ClearEvents() => activeSceneChanged = null;
 
 		public static Scene GetActiveScene() => active;
-		public static int sceneCountInBuildSettings => Player.scenes.Count;
 
 		public static void LoadScene(int index) => Queue(index, true);
 		public static void LoadScene(string name) => Queue(Player.IndexOf(name), true);
@@ -262,23 +245,11 @@ namespace UnityEngine.SceneManagement
 			Time.levelLoad = Time.now;
 			Player.Build(Player.scenes[index].build);
 			activeSceneChanged?.Invoke(old, active);
-			sceneLoaded?.Invoke(active, LoadSceneMode.Single);
 		}
 	}
 }
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-	public class UnityEvent
-	{
-		readonly List<UnityAction> calls = new List<UnityAction>();
-		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke() { foreach (UnityAction c in calls.ToList()) c(); }
-	}
 }

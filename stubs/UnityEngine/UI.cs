@@ -1,9 +1,8 @@
 // Stand-in for the game engine's UI components (Text, Image, Button, Scrollbar, InputField,
 // GraphicRaycaster, EventSystem) as plain data: nothing is laid out or drawn, the host reads the
-// values and calls a button's onClick as a scene's click binding would. Written from what the
+// values and calls the scripts' click handlers as a scene's click binding would. Written from what the
 // scripts of src/ use. Not the engine's code.
 using System;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -28,12 +27,7 @@ namespace UnityEngine.UI
 		public float fillAmount = 1;
 	}
 
-	public class Button : MonoBehaviour
-	{
-		// Not public: a copy made by Instantiate starts with no listeners of its own.
-		UnityEvent clicked = new UnityEvent();
-		public UnityEvent onClick { get => clicked; set => clicked = value; }
-	}
+	public class Button : MonoBehaviour { }
 
 	public class Scrollbar : MonoBehaviour
 	{

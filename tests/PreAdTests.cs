@@ -239,7 +239,7 @@ public class PreAdTests : IDisposable
 	[InlineData(RuntimePlatform.IPhonePlayer, false)]
 	[InlineData(RuntimePlatform.WSAPlayerARM, true)]
 	[InlineData(RuntimePlatform.WindowsEditor, true)]
-	public void PostPreAdWindowsPhone_switches_off_off_Windows_Phone_while_both_keep_their_settings(RuntimePlatform platform, bool on)
+	public void PostPreAdWindowsPhone_switches_itself_off_on_other_platforms_while_both_keep_their_settings(RuntimePlatform platform, bool on)
 	{
 		PostPreAdWindowsPhone wp = null;
 		CalliOSPreAd_v2 ios = null;

@@ -137,19 +137,18 @@ namespace UnityEngine
 		internal static void ActivationChanged(GameObject go, bool nowActive)
 		{
 			if (go.asset || building > 0) return;
-			foreach (GameObject g in Subtree(go).ToList())
+			foreach (MonoBehaviour mb in go.Live.OfType<MonoBehaviour>().ToList())
 			{
-				if (g != go && !g.activeSelf) continue;
-				foreach (MonoBehaviour mb in g.Live.OfType<MonoBehaviour>().ToList())
+				if (nowActive) Awaken(mb);
+				else
 				{
-					if (nowActive) Awaken(mb);
-					else
-					{
-						if (mb.enabled && mb.awoken) Call(mb, "OnDisable");
-						StopCoroutines(mb, c => true);
-					}
+					if (mb.enabled && mb.awoken) Call(mb, "OnDisable");
+					StopCoroutines(mb, c => true);
 				}
 			}
+			// A child left inactive itself was not active before and is not now.
+			foreach (Transform child in go.transform.children.ToList())
+				if (child.gameObject.activeSelf) ActivationChanged(child.gameObject, nowActive);
 		}
 
 		/// <summary>After a scene or prefab has been built, its objects wake up together.</summary>

@@ -22,18 +22,15 @@ namespace UnityEngine
 		public AnimationClip clip { get; internal set; }
 		public string name { get; set; }
 		public WrapMode wrapMode;
-		public float speed = 1;
 		public float normalizedTime;
 
 		public float length => clip.length;
-		public float time { get => normalizedTime * length; set => normalizedTime = length > 0 ? value / length : 0; }
-		public bool enabled { get => playing; set => playing = value; }
 
 		/// <summary>A playing state moves on by dt: a Loop wraps, anything else stops at its end.</summary>
 		internal void Advance(float dt)
 		{
 			if (!playing) return;
-			normalizedTime += length > 0 ? dt * speed / length : 1;
+			normalizedTime += length > 0 ? dt / length : 1;
 			if (wrapMode == WrapMode.Loop) normalizedTime = Mathf.Repeat(normalizedTime, 1);
 			else if (normalizedTime >= 1) { normalizedTime = 1; playing = false; }
 		}
@@ -44,13 +41,10 @@ namespace UnityEngine
 	public class Animation : Behaviour
 	{
 		List<AnimationState> states = new List<AnimationState>();
-		/// <summary>The default clip, played by Play().</summary>
-		public AnimationClip clip;
 
 		static Animation() { Engine.FrameStep += Tick; }
 
 		public AnimationState this[string name] => states.FirstOrDefault(s => s.name == name);
-		public bool isPlaying => states.Any(s => s.playing);
 		public bool IsPlaying(string name) => this[name]?.playing ?? false;
 
 		public void AddClip(AnimationClip clip, string newName)
@@ -69,12 +63,6 @@ namespace UnityEngine
 			s.playing = true;
 			return true;
 		}
-		public bool Play()
-		{
-			if (!clip) return false;
-			if (this[clip.name] == null) AddClip(clip, clip.name);
-			return Play(clip.name);
-		}
 
 		/// <summary>Starts the state (from its beginning) unless it already plays, and stops the others.</summary>
 		public void CrossFade(string name)
@@ -86,9 +74,7 @@ namespace UnityEngine
 		}
 
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.normalizedTime = 0; }
-		public void Rewind() { foreach (AnimationState s in states) s.normalizedTime = 0; }
 		public void Stop() { foreach (AnimationState s in states) s.playing = false; }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.playing = false; }
 
 		AnimationState Find(string name)
 		{

@@ -186,7 +186,6 @@ namespace UnityEngine
 				copy = CopyTree(source, map);
 				foreach (var pair in map.ToList()) if (pair.Value is Component c) Remap(c, map);
 				if (parent != null) copy.transform.SetParent(parent, false);
-				copy.transform.localPosition = source.transform.localPosition;
 				if (parent == null && source.transform.parentValue != null) { copy.transform.localPosition = source.transform.position; copy.transform.localRotation = source.transform.rotation; copy.transform.localScale = source.transform.lossyScale; }
 				if (position.HasValue) copy.transform.position = position.Value;
 				if (rotation.HasValue) copy.transform.rotation = rotation.Value;
@@ -245,7 +244,7 @@ namespace UnityEngine
 			else
 			{
 				copy = (Component)CopyPlain(c);
-				if (copy is Transform tr) { tr.GetType().GetField("children", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tr, new List<Transform>()); tr.parentValue = null; }
+				if (copy is Transform tr) { tr.children = new List<Transform>(); tr.parentValue = null; }
 				copy.Cloned();
 			}
 			copy.destroyed = false;
@@ -310,7 +309,7 @@ namespace UnityEngine
 			if (obj is null || obj.destroyed) return;
 			if (obj is GameObject go)
 			{
-				if (go.activeInHierarchy && !go.asset) Disable(go);
+				if (go.activeInHierarchy) ActivationChanged(go, false);
 				foreach (GameObject g in Subtree(go).Reverse().ToList())
 				{
 					foreach (MonoBehaviour mb in g.Live.OfType<MonoBehaviour>().ToList())
@@ -337,16 +336,6 @@ namespace UnityEngine
 				c.destroyed = true;
 			}
 			else obj.destroyed = true;
-		}
-
-		static void Disable(GameObject go)
-		{
-			foreach (GameObject g in Subtree(go).ToList())
-			{
-				if (!g.activeInHierarchy) continue;
-				foreach (MonoBehaviour mb in g.Live.OfType<MonoBehaviour>().ToList())
-					if (mb.enabled && mb.awoken) Call(mb, "OnDisable");
-			}
 		}
 
 		internal static void FlushDestroyed()
@@ -454,7 +443,5 @@ namespace UnityEngine
 			endOfFrame = false;
 			FlushDestroyed();
 		}
-
-		internal static IEnumerable<MonoBehaviour> GuiBehaviours() => Behaviours();
 	}
 }

@@ -16,9 +16,7 @@ namespace UnityEngine
 		public Vector3 extents => size * 0.5f;
 		public Vector3 min => center - extents;
 		public Vector3 max => center + extents;
-		public bool Contains(Vector3 p) => Within(p.x, min.x, max.x) && Within(p.y, min.y, max.y) && Within(p.z, min.z, max.z);
 		public bool Intersects(Bounds b) => min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
-		static bool Within(float v, float lo, float hi) => v >= lo && v <= hi;
 		internal static Bounds Around(IEnumerable<Vector3> points)
 		{
 			Vector3 lo = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), hi = -lo;
@@ -36,7 +34,7 @@ namespace UnityEngine
 		internal bool sleeping;
 		public Vector3 angularVelocity;
 		public bool useGravity = true;
-		public float mass = 1, drag, angularDrag = 0.05f, maxAngularVelocity = 7;
+		public float mass = 1, angularDrag = 0.05f, maxAngularVelocity = 7;
 
 		public Rigidbody() { Physics.Hook(); }
 
@@ -71,7 +69,6 @@ namespace UnityEngine
 			v += (force + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
 			angularVelocity += torque * dt;
 			force = torque = Vector3.zero;
-			v *= Mathf.Clamp01(1 - drag * dt);
 			angularVelocity *= Mathf.Clamp01(1 - angularDrag * dt);
 			if (angularVelocity.magnitude > maxAngularVelocity) angularVelocity = angularVelocity.normalized * maxAngularVelocity;
 			transform.position += v * dt;
@@ -152,9 +149,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
-		public float distance { get; internal set; }
 		public Rigidbody rigidbody => collider ? collider.attachedRigidbody : null;
 		public Transform transform => rigidbody ? rigidbody.transform : collider ? collider.transform : null;
 	}
@@ -317,7 +311,6 @@ namespace UnityEngine
 			{
 				Bounds b = c.bounds;
 				float enter = float.MinValue, exit = float.MaxValue;
-				int face = 0;
 				for (int k = 0; k < 3; k++)
 				{
 					if (Math.Abs(dir[k]) < 1e-9f)
@@ -326,15 +319,13 @@ namespace UnityEngine
 						continue;
 					}
 					float t1 = (b.min[k] - origin[k]) / dir[k], t2 = (b.max[k] - origin[k]) / dir[k];
-					if (Math.Min(t1, t2) > enter) { enter = Math.Min(t1, t2); face = k; }
+					enter = Math.Max(enter, Math.Min(t1, t2));
 					exit = Math.Min(exit, Math.Max(t1, t2));
 				}
 				// A ray that starts inside a collider does not hit it.
 				if (enter < 0 || enter > exit || enter > best || found && enter == best) continue;
-				Vector3 normal = Vector3.zero;
-				normal[face] = dir[face] > 0 ? -1 : 1;
 				best = enter; found = true;
-				hitInfo = new RaycastHit { collider = c, distance = enter, point = origin + dir * enter, normal = normal };
+				hitInfo = new RaycastHit { collider = c };
 			}
 			return found;
 		}

@@ -47,14 +47,10 @@ namespace UnityEngine
 		/// <summary>What the last frame's OnGUI calls drew, frontmost behaviour first.</summary>
 		public static IReadOnlyList<GUI.Drawn> Drawn => GUI.drawn;
 		public static bool QuitAsked => quitAsked;
-		/// <summary>When set, each log line is also written to the console.</summary>
-		public static bool Echo;
-
 		internal static void Write(string kind, object message)
 		{
 			string line = kind + ": " + message;
 			log.Add(line);
-			if (Echo) Console.WriteLine(line);
 		}
 
 		/// <summary>Starts a fresh player: no objects, no scenes, time at zero, PlayerPrefs read back from persistentDataPath.</summary>

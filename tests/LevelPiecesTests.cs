@@ -98,6 +98,12 @@ public class LevelPiecesTests
 		}
 		Assert.False(copies[3].gameObject.activeSelf);
 		Assert.Equal(3, pool.GetBallsInGame());
+
+		// Spawned on the ball, the copies keep their pushes through the contacts and fly apart.
+		Player.Frames(5, Step);
+		Rigidbody ball = real.GetComponent<Rigidbody>();
+		for (int i = 0; i < 3; i++)
+			Assert.Equal(pushes[i], Vector3.Dot(copies[i].GetComponent<Rigidbody>().velocity - ball.velocity, axis), 3);
 	}
 
 	[Fact]
@@ -354,9 +360,10 @@ public class LevelPiecesTests
 
 	static void Hit(Rigidbody ball, Crate crate, float speed)
 	{
+		crate.GetComponent<Rigidbody>().velocity = Vector3.zero;
 		ball.transform.position = crate.transform.position + Vector3.left * 2;
 		ball.velocity = Vector3.right * speed;
-		Assert.True(Player.RunUntil(() => ball.velocity.x < 0.1f, 1, Step));
+		Assert.True(Player.RunUntil(() => ball.velocity.x < speed, 1, Step));
 	}
 
 	[Fact]

@@ -183,6 +183,7 @@ namespace UnityEngine
 			List<Collider> all = Colliders();
 			List<Rigidbody> bodies = all.Select(c => c.attachedRigidbody).ToList();
 			var now = new List<((Collider a, Collider b, bool trigger) key, Vector3 va, Vector3 vb)>();
+			var contacts = new List<(Rigidbody ra, Rigidbody rb, Vector3 n, float depth)>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
@@ -193,9 +194,10 @@ namespace UnityEngine
 					if (!trigger && !Dynamic(ra) && !Dynamic(rb)) continue;
 					if (!Contact(a, b, out Vector3 n, out float depth)) continue;
 					Vector3 va = ra ? ra.velocity : Vector3.zero, vb = rb ? rb.velocity : Vector3.zero;
-					if (!trigger) Resolve(ra, rb, n, depth);
+					if (!trigger) contacts.Add((ra, rb, n, depth));
 					now.Add(((a, b, trigger), va, vb));
 				}
+			foreach (var (ra, rb, n, depth) in contacts) Resolve(ra, rb, n, depth);
 
 			foreach (var (key, va, vb) in now)
 			{
@@ -278,24 +280,23 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Pushes the bodies apart along n (from a to b); each loses its speed toward the other.</summary>
+		/// <summary>Pushes the bodies apart along n (from a to b); they lose the speed with which they approach each other.</summary>
 		static void Resolve(Rigidbody ra, Rigidbody rb, Vector3 n, float depth)
 		{
 			bool ma = Dynamic(ra), mb = Dynamic(rb);
 			if (ma && ra.sleeping && mb && !rb.sleeping) ra.sleeping = false;
 			if (mb && rb.sleeping && ma && !ra.sleeping) rb.sleeping = false;
 			float share = ma && mb ? 0.5f : 1;
+			float closing = Vector3.Dot((ra ? ra.velocity : Vector3.zero) - (rb ? rb.velocity : Vector3.zero), n);
 			if (ma)
 			{
 				ra.transform.position -= n * depth * share;
-				float toward = Vector3.Dot(ra.velocity, n);
-				if (toward > 0) ra.velocity -= n * toward;
+				if (closing > 0) ra.velocity -= n * closing * share;
 			}
 			if (mb)
 			{
 				rb.transform.position += n * depth * share;
-				float toward = Vector3.Dot(rb.velocity, n);
-				if (toward < 0) rb.velocity -= n * toward;
+				if (closing > 0) rb.velocity += n * closing * share;
 			}
 		}
 

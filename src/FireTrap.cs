@@ -9,7 +9,7 @@ public class FireTrap : MonoBehaviour {
 	public float unactiveTime;
 	public ParticleEmitter emitter;
 	private GameManager manager;
-	private float time;
+	private float time = Mathf.Infinity;
 
 	// Use this for initialization
 	IEnumerator Start () {
@@ -28,7 +28,7 @@ public class FireTrap : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 	
-		// When time reaches zero, before the first switch, this can fire right after load.
+		// No switch is due until Start's first one sets the time.
 		if (Time.time >= time) {
 			SwitchTrap();
 		}

@@ -10,8 +10,8 @@ using System.Collections;
 public class OptimizeScreen : MonoBehaviour {
 	
 	/// <summary>
-	/// Static, so one pending load is shared by every instance and survives scene changes; once
-	/// set, later load requests reuse it instead of starting another.
+	/// Static, so one pending load is shared by every instance and survives scene changes; while
+	/// it is pending, later load requests reuse it instead of starting another.
 	/// </summary>
 	public static AsyncOperation async = null;
 	public GameObject GlobalVariables;
@@ -348,7 +348,7 @@ public class OptimizeScreen : MonoBehaviour {
 		if(calculatedWidth > 0 && calculatedHeight > 0){
 			StartCoroutine(StartSceneAfterWait(calculatedWidth, calculatedHeight, false));
 		}else{					
-			if(async == null){	
+			if(async == null || async.isDone){	
 				if(levelNumber > 0){
 					if(!isloading){
 						isloading = true;
@@ -388,7 +388,7 @@ public class OptimizeScreen : MonoBehaviour {
 		if(calculatedWidth > 0 && calculatedHeight > 0){
 			StartCoroutine(StartSceneAfterWait(calculatedWidth, calculatedHeight, false));
 		}else{					
-			if(async == null){	
+			if(async == null || async.isDone){	
 				if(levelNumber > 0){
 					if(!isloading){
 						isloading = true;
@@ -414,7 +414,7 @@ public class OptimizeScreen : MonoBehaviour {
 	/// </summary>
 	public void LoadLevel(int level){
 		levelNumber = level;
-		if(async == null){
+		if(async == null || async.isDone){
 			if(!isloading){
 				// Low priority only while starting the load, then back to Normal.
 				Application.backgroundLoadingPriority = ThreadPriority.Low;
@@ -491,7 +491,7 @@ public class OptimizeScreen : MonoBehaviour {
 	IEnumerator StartSceneAfterWait(int width, int height, bool doNotSave) {
 		
 		Application.backgroundLoadingPriority = ThreadPriority.Normal;
-		if(async == null){	
+		if(async == null || async.isDone){	
 			showOptimize = true;
 			// Lets the spinner draw one frame before loading starts.
 			yield return new WaitForEndOfFrame();

@@ -31,6 +31,7 @@ public class socialNetworksIcon : MonoBehaviour
     public int marginTop;
     public int marginBottom;
     public float iconSize;
+    private float inspectorIconSize;
     private float myProportion;
 
     private float adX;
@@ -71,6 +72,7 @@ public class socialNetworksIcon : MonoBehaviour
             gameObject.SetActive(false);
         }
 
+        inspectorIconSize = iconSize;
         createIcon();
     }
 
@@ -90,6 +92,8 @@ public class socialNetworksIcon : MonoBehaviour
         // Physical diagonal in millimetres (25.4 mm per inch), e.g. 1920x1080 at 300 dpi gives
         // 162.6 x 91.4 mm, about 186 mm, so no shrink applies.
         float diagonalPhysicalSize = Mathf.Sqrt(Mathf.Pow(sWidth*25.4f/dpi, 2f) + Mathf.Pow(sHeigth*25.4f/dpi, 2f));
+        // Each band is worked out from the inspector's size, since createIcon runs every frame.
+        iconSize = inspectorIconSize;
         float tempIconSize = iconSize;
         
         // Thresholds must stay ascending: each later test overrides the earlier one, so the

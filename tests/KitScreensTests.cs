@@ -210,6 +210,20 @@ public class KitScreensTests
 		Assert.DoesNotContain(Player.Drawn, d => d.text == "facebook");
 	}
 
+	[Fact]
+	public void Social_icon_on_a_tablet_keeps_the_size_of_its_screen_band_frame_after_frame()
+	{
+		Host.Scene(() =>
+		{
+			var icon = new GameObject("Social Networks Icon").AddComponent<socialNetworksIcon>();
+			icon.facebookIcon = Named("icon");
+			icon.myGuiStyle = new GUIStyle();
+			icon.iconSize = 9;
+		}, new Player.Settings { screenWidth = 1536, screenHeight = 2048, dpi = 264 });
+		Player.Frames(12);
+		Assert.Equal(6 * 1536 / 64f, Player.Drawn.Single(d => d.kind == "Button").rect.width, 3);
+	}
+
 	[Theory]
 	[InlineData("cancel", null)]
 	[InlineData("Escape", null)]

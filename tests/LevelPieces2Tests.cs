@@ -45,6 +45,7 @@ public class LevelPieces2Tests
 			anim = Host.Animations(trap, 0.5f, "Idle", "Move1", "Move2");
 			var fire = Host.Box("Flames", new Vector3(3, 0, 0), new Vector3(4, 1, 1), true);
 			flames = fire.AddComponent<ParticleEmitter>();
+			flames.emit = false;
 			fire.AddComponent<FireCol>().friedBall = Player.Prefab(new GameObject("Fried"));
 			var t = trap.AddComponent<FireTrap>();
 			t.emitter = flames; t.startDelay = 1; t.activeTime = 1; t.unactiveTime = 2;

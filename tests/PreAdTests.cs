@@ -137,6 +137,23 @@ public class PreAdTests : IDisposable
 		Assert.Equal(postAd ? 0 : 1, PreAd.Scene);
 	}
 
+	[Fact]
+	public void Post_ad_after_a_pause_and_a_resume_goes_on_to_the_next_level_like_a_pre_ad()
+	{
+		AdServer.Start();
+		PreAd.Start();
+		Assert.True(Player.RunUntil(() => PreAd.Ad != null, 10));
+		Player.Key(KeyCode.Escape);
+		Assert.True(Player.RunUntil(() => PreAd.Scene == 1, 10));
+		Player.LoadScene(0);
+		Assert.True(Player.RunUntil(() => PreAd.Ad != null, 10));
+		Player.Pause(true);
+		Player.Pause(false);
+		Player.Key(KeyCode.Escape);
+		Assert.True(Player.RunUntil(() => PreAd.Scene == 1, 10));
+		Assert.False(Player.QuitAsked);
+	}
+
 	[Theory]
 	[InlineData(true, false)]
 	[InlineData(false, true)]

@@ -211,6 +211,7 @@ public class QuitTests
 	[Theory]
 	[InlineData("PreAdPostAd", false, "", "quit")]
 	[InlineData("Entry_Page", false, "entry", "Entry_Page+menu1")]
+	[InlineData("Entry_Page", false, "entry test", "Entry_Page+menu1")]
 	[InlineData("Level_Manager", false, "groups", "Entry_Page")]
 	[InlineData("Game", false, "", "Level_Manager")]
 	[InlineData("Level_Manager", true, "", "Entry_Page")]
@@ -218,15 +219,15 @@ public class QuitTests
 	[InlineData("Entry_Page and Level_Manager", true, "", "Entry_Page")]
 	public void QuitButtonController_back_key_goes_one_screen_back_by_what_the_scene_holds(string scene, bool scenesGame, string holds, string expected)
 	{
-		quitMenu menu = null;
+		MonoBehaviour menu = null;
 		Play(scene, () =>
 		{
 			Controller(scenesGame);
-			if (holds == "entry")
+			if (holds.StartsWith("entry"))
 			{
 				new GameObject("ENTRY_PAGE_PORTRAIT");
 				new GameObject("ENTRY_PAGE_TOOL");
-				(menu = Menu()).gameObject.SetActive(false);
+				(menu = holds == "entry" ? Menu() : MenuTest()).gameObject.SetActive(false);
 			}
 			if (holds == "groups")
 			{
@@ -235,10 +236,15 @@ public class QuitTests
 				new GameObject("Level_PAGE").SetActive(false);
 			}
 		});
-		Escape();
-		Player.Run(1);
-		string result = Player.QuitAsked ? "quit" : Scene;
-		if (menu && menu.gameObject.activeSelf && menu.quitActive) result += "+menu" + PlayerPrefs.GetInt("FromEnrty");
-		Assert.Equal(expected, result);
+		try
+		{
+			Escape();
+			Player.Run(1);
+			string result = Player.QuitAsked ? "quit" : Scene;
+			if (menu && menu.gameObject.activeSelf && (menu is quitMenu m ? m.quitActive : ((quitMenuTest)menu).quitActive) && Player.Drawn.Any())
+				result += "+menu" + PlayerPrefs.GetInt("FromEnrty");
+			Assert.Equal(expected, result);
+		}
+		finally { Disarm(); }
 	}
 }

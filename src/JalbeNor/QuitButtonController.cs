@@ -185,7 +185,8 @@ namespace JalbeNor
 									
 									
 									go.SetActive(true);
-									go.GetComponent<quitMenu>().quitActive = true;
+									if(go.GetComponent<quitMenu>()) { go.GetComponent<quitMenu>().quitActive = true; }
+									if(go.GetComponent<quitMenuTest>()) { go.GetComponent<quitMenuTest>().quitActive = true; }
 								}
 								
 							}
@@ -397,7 +398,8 @@ namespace JalbeNor
 									
 									
 									go.SetActive(true);
-									go.GetComponent<quitMenu>().quitActive = true;
+									if(go.GetComponent<quitMenu>()) { go.GetComponent<quitMenu>().quitActive = true; }
+									if(go.GetComponent<quitMenuTest>()) { go.GetComponent<quitMenuTest>().quitActive = true; }
 								}
 							}
 						}

@@ -34,7 +34,7 @@ public class Baby : MonoBehaviour {
 		int closePoints = 0;
 		
 		for(int i = 0; i < ballManager.transform.childCount; i++){
-			if(Vector3.Magnitude(ballManager.transform.GetChild(i).position - transform.position) < closeTriggerDistance){
+			if(ballManager.transform.GetChild(i).gameObject.activeSelf && Vector3.Magnitude(ballManager.transform.GetChild(i).position - transform.position) < closeTriggerDistance){
 				closePoints ++;
 			}
 		}
@@ -54,7 +54,8 @@ public class Baby : MonoBehaviour {
 	}
 	
 	void OnTriggerEnter(Collider col){
-		if(col.GetComponent<Ball>()){
+		// The bird shows once the first ball is hugged, so a later ball does not clear the level again.
+		if(col.GetComponent<Ball>() && !birdHugged.activeSelf){
 			//Baby is in it
 			GameObject poofClone = Instantiate(ballPoof, transform.position + new Vector3(0f, 2f, -1f), Quaternion.Euler(0f, 180f, 0f));
 			Destroy(col.gameObject);

@@ -17,10 +17,10 @@ public class CogWheel : MonoBehaviour {
 	}
 	
 	// Update is called once per frame
-	void FixedUpdate () {
+	void Update () {
 
-		// Runs in FixedUpdate so the torque is applied at the physics rate while the finger stays
-		// down.
+		// Runs in Update so no touch's Began or Ended is missed; the torque is scaled by the frame's
+		// share of a physics step, so it is applied at the physics rate while the finger stays down.
 		if (Input.touches.Length > 0) {
 		
 			RaycastHit hit;
@@ -50,9 +50,9 @@ public class CogWheel : MonoBehaviour {
 				}
 			}
 
-			// Torque keeps being added on every step until a touch ends on this cog.
+			// Torque keeps being added on every frame until a touch ends on this cog.
 			if (touched) {
-				GetComponent<Rigidbody> ().AddRelativeTorque (Vector3.forward * velocity);
+				GetComponent<Rigidbody> ().AddRelativeTorque (Vector3.forward * velocity * Time.deltaTime / Time.fixedDeltaTime);
 			}
 
 		}

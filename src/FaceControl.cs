@@ -27,8 +27,9 @@ public class FaceControl : MonoBehaviour {
 			// not chosen here.
 			animator.PlayClip(randomizer);				
 		}	
-		// If the animation is over, play the default clip on morph clips.
-		if (animator.GetTime() >= animator.clips[randomizer].end) {
+		// If the animation is over, play the default clip on morph clips, unless the default clip
+		// itself is playing.
+		if (animator.GetTime() >= animator.clips[randomizer].end && (animator.GetTime() < animator.clips[7].start || animator.GetTime() >= animator.clips[7].end)) {
 			
 				// Clip index 7 is the default pose, so the clips list needs at least eight
 				// entries.

@@ -37,7 +37,8 @@ public class FireTrap : MonoBehaviour {
 	void SwitchTrap(){
 
 		// Turning off sets the next switch for unactiveTime from now; turning on sets it in
-		// StartSpitFire once the wind-up ends.
+		// StartSpitFire once the wind-up ends, and none is due while it winds up.
+		time = Mathf.Infinity;
 		if (emitter.emit) {
 
 			GetComponent<Animation>().CrossFade("Idle");

@@ -32,6 +32,8 @@ public class LevelPieces2Tests
 
 	static Renderer Mesh(GameObject ball) => ball.transform.GetChild(1).GetChild(1).GetComponent<Renderer>();
 	static void Manager() => Host.Camera().gameObject.AddComponent<GameManager>();
+	static System.Collections.IList Coroutines() => (System.Collections.IList)typeof(Player).Assembly.GetType("UnityEngine.Engine")
+		.GetField("coroutines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 
 	[Fact]
 	public void FireTrap_rests_then_after_startDelay_winds_up_spits_fire_for_activeTime_and_repeats_and_its_flames_fry_a_ball()
@@ -66,7 +68,9 @@ public class LevelPieces2Tests
 		Assert.True(anim.IsPlaying("Idle"));
 		Player.Run(1.8f);
 		Assert.False(flames.emit);
-		Player.Run(0.7f);
+		Player.Run(0.3f);
+		Assert.Single(Coroutines()); // one wind-up, not one started on each frame
+		Player.Run(0.4f);
 		Assert.True(flames.emit);
 	}
 

@@ -303,6 +303,15 @@ public class LevelPiecesTests
 		Assert.True(spin > 0 && body.angularVelocity.z > spin);
 		Player.Frame(Step);
 		Assert.True(anim.IsPlaying("Idle"));
+		// Frames of half a fixed step: a tap's Began (frame 1), then a held touch's Ended (frame 5)
+		// fall on frames with no fixed step.
+		Player.Tap(at);
+		Player.Touch(at, TouchPhase.Began, default, 3);
+		Player.Touch(at, TouchPhase.Ended, default, 4);
+		Player.Frame(Step / 2);
+		Assert.True(anim.IsPlaying("Move"));
+		Player.Frames(5, Step / 2);
+		Assert.True(anim.IsPlaying("Idle"));
 
 		Rigidbody ball = Ball(new Vector3(-0.5f, 3, 0)).GetComponent<Rigidbody>();
 		ball.velocity = new Vector3(1, 0, 0);

@@ -106,7 +106,7 @@ public class SmallPiecesTests
 		Player.Frame();
 		Assert.Equal(20, m.GetTime());
 		Player.Run(1.2f);
-		Assert.Equal(70, m.GetTime());
+		Assert.InRange(m.GetTime(), 70.15f, 70.25f);
 	}
 
 	[Fact]

@@ -249,7 +249,7 @@ public class CallJavaBridge : MonoBehaviour {
 		string clean_operatingSystem_string= Regex.Replace(SystemInfo.operatingSystem, @"[^a-zA-Z0-9\.]+", string.Empty);
 		
         string brand = clean_device_name_string;
-        string build_fingerprint = "&build_fingerprint=device:" + clean_device_name_string + ".model:" + clean_device_model_string + ".type:" + clean_device_type_string + "&build_model=" + clean_device_name_string + "&build_brand=" + brand + "&app_code=" + myBundleVersionCode;
+        string build_fingerprint = "&build_fingerprint=device:" + clean_device_name_string + ".model:" + clean_device_model_string + ".type:" + clean_device_type_string + "&build_model=" + clean_device_model_string + "&build_brand=" + brand + "&app_code=" + myBundleVersionCode;
 		
 		// The query is one string of key=value pairs joined by '&'. GetAndroidPreAd splits it back
 		// into form fields, so every part must contain an '='.
@@ -483,6 +483,14 @@ public class CallJavaBridge : MonoBehaviour {
 				}
 				if(useOptimizer == true && prePostAd == "pread"){
 					GameObject.Find("Optimize Screen Resolution").GetComponent<OptimizeScreen>().LoadLevel(nextLevel);
+				}
+				// Without an image, the screen moves on as it does with no reply and no cached image.
+				if(preAdImage == null){
+					if(prePostAd == "postad"){
+						StartCoroutine(QuitWait());
+					}else{
+						myloadLevel();
+					}
 				}
 					
 			}else{

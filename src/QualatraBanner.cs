@@ -192,7 +192,8 @@ public class QualatraBanner : MonoBehaviour
 		loadingStatus = true;
 
 		WWWForm postRequest = new WWWForm ();
-		String globalQuery = GameObject.Find ("_KC Global Variable - do not destroy").GetComponent<GlobalVariables> ().global_app_query;
+		// Start shows the banner without the global object too; its query is then empty.
+		String globalQuery = GameObject.Find ("_KC Global Variable - do not destroy") ? GameObject.Find ("_KC Global Variable - do not destroy").GetComponent<GlobalVariables> ().global_app_query : string.Empty;
 		// Each key=value pair of the global query is posted as its own form field. Empty keys are
 		// skipped.
 		string[] globalQueryArray = globalQuery.Split ("&" [0]);
@@ -220,7 +221,8 @@ public class QualatraBanner : MonoBehaviour
 				DebugStreamer.messages.Add ("KcBanner---t create banner - i have connection");
 			}
 			myPictureName = myCachedLocalConnection.filename;
-			tempImage = new Texture2D(320,50,TextureFormat.ARGB32,false);
+			// The earlier texture is freed before the downloaded one replaces it.
+			Destroy(tempImage);
 			tempImage = myCachedLocalConnection.imageResult;		
 			tempImage.wrapMode = TextureWrapMode.Repeat;
 			tempImage.Apply();
@@ -426,7 +428,7 @@ public class QualatraBanner : MonoBehaviour
 		url = url + "?" + query;
 
 		WWWForm postRequest = new WWWForm ();
-		String globalQuery = GameObject.Find ("_KC Global Variable - do not destroy").GetComponent<GlobalVariables> ().global_app_query;
+		String globalQuery = GameObject.Find ("_KC Global Variable - do not destroy") ? GameObject.Find ("_KC Global Variable - do not destroy").GetComponent<GlobalVariables> ().global_app_query : string.Empty;
 		string[] globalQueryArray = globalQuery.Split ("&" [0]);
 
 		foreach (string kvp in globalQueryArray) {		

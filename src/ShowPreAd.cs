@@ -153,9 +153,10 @@ public class ShowPreAd : MonoBehaviour
 			Debug.Log("void OnApplicationQuit()");
 		}
 		
-		// Kill ends the process before Unity's normal shutdown; the flag is written first so it is
-		// stored.
+		// Kill ends the process before Unity's normal shutdown, which would save PlayerPrefs; the
+		// flag is written and saved first so it is stored.
 		PlayerPrefs.SetInt("FromEnrty", 99);
+		PlayerPrefs.Save();
 		
 		System.Diagnostics.Process.GetCurrentProcess().Kill();
 		

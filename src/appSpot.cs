@@ -354,6 +354,10 @@ IEnumerator createIconList ()
 				
 				if (pictureSet == false) {
 						//pic needs to be loaded / downloaded
+						// A failed load before left no texture to load into.
+						if (tempImage == null) {
+							tempImage = new Texture2D (128, 128, TextureFormat.RGBA32, false);
+						}
 
 						if (debugOn) {
 							Debug.Log ("Appspot: Get Icon Image: " + iconUrl);
@@ -652,7 +656,10 @@ IEnumerator createIconList ()
 					
 				}
 				
-				GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(0.25F, 0.25F, 1.0F));
+				// Only the pulse's rect is scaled by 4, and only it is drawn under the quarter matrix.
+				if(IconPulseON){
+					GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(0.25F, 0.25F, 1.0F));
+				}
 				
 			}
 		// newImage
@@ -683,10 +690,13 @@ IEnumerator createIconList ()
 		}
 
 		if (loading) {
-			deltaTimeStamp=deltaTimeStamp+Time.deltaTime;
+			// OnGUI runs more than once a frame, so the start is stamped once and timed with Time.time.
+			if(deltaTimeStamp==0){
+				deltaTimeStamp=Time.time;
+			}
 			// The spinner ends after 5 seconds, or earlier when the app resumes after opening the
 			// store link.
-			if(deltaTimeStamp>5){
+			if(Time.time-deltaTimeStamp>5){
 				loading=false;
 			}
 

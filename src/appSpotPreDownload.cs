@@ -111,6 +111,9 @@ public class appSpotPreDownload : MonoBehaviour
 		
         //wait some more seconds so the game ready before we set variables
         yield return new WaitForSeconds(0);
+		// Without the global object there is no query to send and nowhere to keep the icons.
+		if (!GameObject.Find("_KC Global Variable - do not destroy"))
+		{ yield break; }
 
 
 		//Start getting all icons as textures, and also getting a list of the icon names
@@ -286,7 +289,7 @@ public class appSpotPreDownload : MonoBehaviour
 					// Null is still added on failure, so list index i matches listArray[i].
 					Texture2D tempImage = wwwIcon;
 					if (debugOn)
-					{ Debug.Log("Appspot Predownload: Temp Image - " + tempImage.name + " Array: " + IconArray + " i=" + i); }
+					{ Debug.Log("Appspot Predownload: Temp Image - " + (tempImage ? tempImage.name : "none") + " Array: " + IconArray + " i=" + i); }
 					if (IconArray == "appSpotsImgAndroid")
 					{ GameObject.Find("_KC Global Variable - do not destroy").GetComponent<GlobalVariables>().appSpotsImgAndroid.Add(tempImage); }
 					if (IconArray == "appSpotsImgIOS")

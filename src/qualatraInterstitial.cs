@@ -99,7 +99,7 @@ public class qualatraInterstitial : MonoBehaviour {
 			yield return null;
 		}
 
-		if (kcWebRetrieveText.error == null) {
+		if (kcWebRetrieveText.error == null && kcWebRetrieveText.textResult.Split('§').Length > 4) {
 
 			string allDaResult = kcWebRetrieveText.textResult;
 			string[] resArray = allDaResult.Split('§');
@@ -464,13 +464,14 @@ public class qualatraInterstitial : MonoBehaviour {
 			float heightInterstitial = 0;
 			float widthInterstitial = 0;
 			
-			if ((Screen.orientation == ScreenOrientation.AutoRotation || 
+			// With one orientation's image only (the screen turned while the ad shows), that one is drawn.
+			if (((Screen.orientation == ScreenOrientation.AutoRotation || 
 			     Screen.orientation == ScreenOrientation.Unknown) && 
 			    Screen.width > Screen.height || 
 			    
 			    (Screen.orientation == ScreenOrientation.LandscapeLeft ||
 			 Screen.orientation == ScreenOrientation.Landscape ||
-			 Screen.orientation == ScreenOrientation.LandscapeRight)) {
+			 Screen.orientation == ScreenOrientation.LandscapeRight)) && ImageLandscape != null || ImagePortrait == null) {
 
 				heightInterstitial = ImageLandscape.height;
 				widthInterstitial = ImageLandscape.width;
@@ -535,13 +536,13 @@ public class qualatraInterstitial : MonoBehaviour {
 			                    Screen.height / sizeInterstitial - Screen.height / sizeInterstitial / 100 * 10);
 			
 			
-			if ((Screen.orientation == ScreenOrientation.AutoRotation || 
+			if (((Screen.orientation == ScreenOrientation.AutoRotation || 
 			     Screen.orientation == ScreenOrientation.Unknown) && 
 			    Screen.width > Screen.height ||
 			    
 			    (Screen.orientation == ScreenOrientation.LandscapeLeft ||
 			 Screen.orientation == ScreenOrientation.Landscape ||
-			 Screen.orientation == ScreenOrientation.LandscapeRight)) {
+			 Screen.orientation == ScreenOrientation.LandscapeRight)) && ImageLandscape != null || ImagePortrait == null) {
 
 				GUI.DrawTexture(pos,ImageLandscape, ScaleMode.ScaleToFit, false);
 

@@ -168,6 +168,22 @@ public class AdScreensTests
 	}
 
 	[Fact]
+	public void AppSpot_shows_an_icon_again_on_a_reload_after_one_failed_to_download()
+	{
+		AdServer.Start();
+		Host.Scene(() => { Globals().appSpotlistArrayAndroid = new[] { "com.example.farm", "com.example.gone" }; Spot().waitTimeNextReload = 1; }, new Player.Settings { seed = 1 });
+		bool shown = false, failed = false, back = false;
+		for (int f = 0; f < 800 && !back; f++)
+		{
+			Player.Frame(0.25f);
+			back = failed && Icon() != null;
+			failed |= shown && Icon() == null;
+			shown |= Icon() != null;
+		}
+		Assert.True(back);
+	}
+
+	[Fact]
 	public void AppSpot_picks_earlier_names_more_often_and_none_past_the_tenth()
 	{
 		var icons = Enumerable.Range(0, 12).Select(i => Host.Texture(16, 16)).ToList();
@@ -284,6 +300,14 @@ public class AdScreensTests
 		Player.Pause(true);
 		Player.Pause(false);
 		Assert.Equal(3, ap.interstitialsEnded);
+		ShowInterstitial(ad);
+		(Player.Current.screenWidth, Player.Current.screenHeight) = (h, w);
+		Player.Current.orientation = landscape ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft;
+		Player.Frame();
+		Assert.NotNull(Interstitial());
+		Player.Key(KeyCode.Escape);
+		Player.Frames(2);
+		Assert.Equal(4, ap.interstitialsEnded);
 	}
 
 	[Fact]

@@ -170,6 +170,27 @@ public class PreAdTests : IDisposable
 	}
 
 	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void PreAd_whose_server_answers_no_ad_address_goes_on_and_the_post_ad_quits(bool postAd)
+	{
+		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		string at = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		var noAd = new System.Net.HttpListener { Prefixes = { at } };
+		noAd.Start();
+		_ = System.Threading.Tasks.Task.Run(async () => { while (true) (await noAd.GetContextAsync()).Response.Close("no ad"u8.ToArray(), false); });
+		Environment.SetEnvironmentVariable("STANDIN_NETWORK_BASE", at);
+		try
+		{
+			PreAd.Start(secondVisit: postAd);
+			Assert.True(Player.RunUntil(() => postAd ? Player.QuitAsked : PreAd.Scene == 1, 10));
+		}
+		finally { noAd.Close(); AdServer.Start(); }
+	}
+
+	[Theory]
 	[InlineData("com.example.app", false, true, true)]
 	[InlineData("com.example.amazon.app", false, true, false)]
 	[InlineData("com.example.samsung.app", false, false, false)]

@@ -26,7 +26,7 @@ public class AgeText : MonoBehaviour {
     
     //Belarusian
     if (Application.systemLanguage == SystemLanguage.Belarusian) {
-    transform.GetComponent<Text>().text = ""; }
+    transform.GetComponent<Text>().text = "У якім годзе вы нарадзіліся?"; }
     
     //Bulgarian
     if (Application.systemLanguage == SystemLanguage.Bulgarian) {
@@ -58,11 +58,11 @@ public class AgeText : MonoBehaviour {
     
     //Estonian
     if (Application.systemLanguage == SystemLanguage.Estonian) {
-    transform.GetComponent<Text>().text = "Anh sinh năm nào?"; }    
+    transform.GetComponent<Text>().text = "Mis aastal sa sündisid?"; }    
     
     //Faroese
     if (Application.systemLanguage == SystemLanguage.Faroese) {
-    transform.GetComponent<Text>().text = ""; }    
+    transform.GetComponent<Text>().text = "Hvat ár ert tú føddur?"; }    
    
     //Finnish
     if (Application.systemLanguage == SystemLanguage.Finnish) {
@@ -88,7 +88,7 @@ public class AgeText : MonoBehaviour {
     
     //Icelandic
     if (Application.systemLanguage == SystemLanguage.Icelandic) {
-    transform.GetComponent<Text>().text = "Hangi yılda doğdun?"; }   
+    transform.GetComponent<Text>().text = "Hvaða ár fæddist þú?"; }   
     
     //Indonesian
     if (Application.systemLanguage == SystemLanguage.Indonesian) {transform.GetComponent<Text>().text = "Kapan kamu dilahirkan?";}    
@@ -107,11 +107,11 @@ public class AgeText : MonoBehaviour {
     
     //Latvian
     if (Application.systemLanguage == SystemLanguage.Latvian) {
-    transform.GetComponent<Text>().text = "В каком году вы родились?"; }  
+    transform.GetComponent<Text>().text = "Kurā gadā tu esi dzimis?"; }  
     
     //Lithuanian
     if (Application.systemLanguage == SystemLanguage.Lithuanian) {
-    transform.GetComponent<Text>().text = ""; }  
+    transform.GetComponent<Text>().text = "Kuriais metais tu gimei?"; }  
     
     //Norwegian
     if (Application.systemLanguage == SystemLanguage.Norwegian) {transform.GetComponent<Text>().text = "Hvilket år ble du født?";}    
@@ -125,7 +125,7 @@ public class AgeText : MonoBehaviour {
     transform.GetComponent<Text>().text = "Em que ano você nasceu?";}    
     
     //Romanian
-    if (Application.systemLanguage == SystemLanguage.Romanian) {transform.GetComponent<Text>().text = "";}    
+    if (Application.systemLanguage == SystemLanguage.Romanian) {transform.GetComponent<Text>().text = "În ce an te-ai născut?";}    
     
     //Russian
     if (Application.systemLanguage == SystemLanguage.Russian) {
@@ -133,15 +133,15 @@ public class AgeText : MonoBehaviour {
     
     //SerboCroatian
     if (Application.systemLanguage == SystemLanguage.SerboCroatian) {
-    transform.GetComponent<Text>().text = "";}    
+    transform.GetComponent<Text>().text = "Koje godine si rođen?";}    
     
     //Slovak
     if (Application.systemLanguage == SystemLanguage.Slovak) {
-    transform.GetComponent<Text>().text = "";}    
+    transform.GetComponent<Text>().text = "V ktorom roku si sa narodil?";}    
     
     //Slovenian
     if (Application.systemLanguage == SystemLanguage.Slovenian) {
-    transform.GetComponent<Text>().text = "";}   
+    transform.GetComponent<Text>().text = "Katerega leta si se rodil?";}   
     
     //Spanish
     if (Application.systemLanguage == SystemLanguage.Spanish) {

@@ -213,7 +213,7 @@ public class quitMenu : MonoBehaviour {
       myContainer.transform.position = transform.position;
       myContainer.AddComponent<BoxCollider> ();
       myContainer.transform.position = m_Camera.transform.position;
-      myContainer.transform.position += Vector3.forward * (m_Camera.nearClipPlane + raybanDistance);
+      myContainer.transform.position += m_Camera.transform.forward * (m_Camera.nearClipPlane + raybanDistance);
       // Turns off every enabled GraphicRaycaster to block uGUI clicks. Entries that were already
       // disabled are nulled, so closing re-enables only the ones this method turned off.
       grObjects = FindObjectsOfType (typeof(GraphicRaycaster)) as GraphicRaycaster[];

@@ -214,6 +214,7 @@ public class quitMenuTest : MonoBehaviour
 		
 		fromEntryValue = PlayerPrefs.GetInt("FromEnrty");
 		
+		PlayerPrefs.Save();
 		System.Diagnostics.Process.GetCurrentProcess().Kill();
 		
 		
@@ -237,8 +238,8 @@ public class quitMenuTest : MonoBehaviour
 			
 			
 			myContainer.transform.position = m_Camera.transform.position;
-			// Offsets the blocker from the camera by near-plane + 5 on every axis.
-			myContainer.transform.position = myContainer.transform.position - new Vector3(m_Camera.nearClipPlane + 5.000001f,m_Camera.nearClipPlane + 5.000001f,m_Camera.nearClipPlane + 5.000001f);
+			// Moves the blocker near-plane + 5 in front of the camera, along its view axis.
+			myContainer.transform.position = myContainer.transform.position + m_Camera.transform.forward * (m_Camera.nearClipPlane + 5.000001f);
 			
 		}
 		
@@ -400,8 +401,9 @@ public class quitMenuTest : MonoBehaviour
 			
 			GUI.color = new Color(1,1,1,0.7f);
 			
-			// The first frame freezes time; the resume button only appears once timeScale is 0.
-			if(Time.timeScale > 0)
+			// With timeFreeze the first frame freezes time; the resume button then appears once
+			// timeScale is 0.
+			if(Time.timeScale > 0 && setTimeFreeze)
 			{
 				savedTimeScale = Time.timeScale;	
 				

@@ -436,7 +436,7 @@ public class socialNetworks : MonoBehaviour
             // set position before dad
             myContainer.transform.position = m_Camera.transform.position;
             // translate in camera Z
-            myContainer.transform.position += Vector3.forward * (m_Camera.nearClipPlane + raybanDistance);
+            myContainer.transform.position += m_Camera.transform.forward * (m_Camera.nearClipPlane + raybanDistance);
 
 
             

@@ -75,6 +75,8 @@ public class AgeGateTests
 	[InlineData(SystemLanguage.English, "What year were you born in?")]
 	[InlineData(SystemLanguage.German, "In welchem Jahr bist du geboren?")]
 	[InlineData(SystemLanguage.Spanish, "¿En qué año naciste?")]
+	[InlineData(SystemLanguage.Estonian, "Mis aastal sa sündisid?")]
+	[InlineData(SystemLanguage.Slovak, "V ktorom roku si sa narodil?")]
 	public void AgeText_asks_for_the_birth_year_in_the_device_language(SystemLanguage language, string prompt)
 	{
 		Text text = null;

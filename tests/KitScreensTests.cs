@@ -176,8 +176,9 @@ public class KitScreensTests
 
 	// ----- P11 -----
 
-	/// <summary>The social icon at the top left and the menu (a 500x260 image) in the middle; the menu is open after it returns.</summary>
-	static void OpenSocialMenu()
+	/// <summary>The social icon at the top left and the menu (a 500x260 image) in the middle, with a blocker before a camera
+	/// looking along -Z if rayban; the menu is open after it returns.</summary>
+	static void OpenSocialMenu(bool rayban = false)
 	{
 		Host.Scene(() =>
 		{
@@ -190,6 +191,8 @@ public class KitScreensTests
 			menu.imageBackground = Named("menu", 500, 260);
 			menu.imageSizePortrait = 1;
 			menu.Middle = true;
+			menu.rayban = rayban;
+			if (rayban) Host.Camera().transform.rotation = Quaternion.Euler(0, 180, 0);
 		});
 		Player.Frame();
 		Assert.DoesNotContain(Player.Drawn, d => d.texture && d.texture.name == "menu");
@@ -202,7 +205,9 @@ public class KitScreensTests
 	[Fact]
 	public void Social_icon_opens_the_menu_which_freezes_time_and_opens_the_network_page()
 	{
-		OpenSocialMenu();
+		OpenSocialMenu(true);
+		Transform cam = Camera.main.transform;
+		Assert.True(Physics.Raycast(cam.position, cam.forward, out RaycastHit hit) && hit.collider.name == "RayBan Object (Social Menu)");
 		Press("facebook");
 		Assert.Equal(1, Time.timeScale);
 		Assert.Equal("http://www.facebook.com/examplestudio", Player.Opened.Single());

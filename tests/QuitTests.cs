@@ -62,15 +62,19 @@ public class QuitTests
 
 	static string Scene => SceneManager.GetActiveScene().name;
 
+	/// <summary>Whether a ray along the main camera's view hits a collider (the input blocker).</summary>
+	static bool Blocked() => Physics.Raycast(Camera.main.transform.position, Camera.main.transform.forward, out RaycastHit _);
+
 	[Fact]
 	public void QuitMenu_Escape_opens_the_dialog_with_time_frozen_and_cancel_closes_it()
 	{
 		quitMenu menu = null;
-		Play("Game", () => menu = Menu());
+		Play("Game", () => { menu = Menu(); menu.rayban = true; Host.Camera().transform.rotation = Quaternion.Euler(0, 180, 0); });
 		Escape();
 		Assert.True(menu.quitActive);
 		Assert.True(Shows(menu.imageBackground));
 		Assert.Equal(0, Time.timeScale);
+		Assert.True(Blocked());
 		Click("cancel");
 		Assert.False(menu.quitActive);
 		Assert.Equal(1, Time.timeScale);
@@ -132,6 +136,26 @@ public class QuitTests
 		Assert.Equal(1, Time.timeScale);
 		Player.Frame();
 		Assert.Empty(Player.Drawn);
+	}
+
+	[Theory, InlineData(true), InlineData(false)]
+	public void QuitMenuTest_pause_shows_the_resume_dialog_with_a_blocker_until_it_is_clicked(bool timeFreeze)
+	{
+		try
+		{
+			Play("Game", () => { quitMenuTest m = MenuTest(); m.timeFreeze = timeFreeze; m.rayban = true; Host.Camera(); });
+			Player.Frame();
+			Player.Pause(true);
+			Player.Frames(2);
+			Assert.Equal(timeFreeze ? 0 : 1, Time.timeScale);
+			Assert.True(Blocked());
+			Click(" ");
+			Assert.Equal(1, Time.timeScale);
+			Player.Frame();
+			Assert.Empty(Player.Drawn);
+			Assert.False(Blocked());
+		}
+		finally { Disarm(); }
 	}
 
 	[Fact]
@@ -212,6 +236,7 @@ public class QuitTests
 	[InlineData("PreAdPostAd", false, "", "quit")]
 	[InlineData("Entry_Page", false, "entry", "Entry_Page+menu1")]
 	[InlineData("Entry_Page", false, "entry test", "Entry_Page+menu1")]
+	[InlineData("Entry_Page", true, "entry", "Entry_Page+menu0")]
 	[InlineData("Level_Manager", false, "groups", "Entry_Page")]
 	[InlineData("Game", false, "", "Level_Manager")]
 	[InlineData("Level_Manager", true, "", "Entry_Page")]

@@ -12,7 +12,7 @@ public class PlayButton : MonoBehaviour {
 		GameObject.Find("PreAd").GetComponent<CallJavaBridge>().ageVerif();
 	}
 	IEnumerator ageLog() {
-		if (KCNetwork.KCOnline()) {
+		if (KCNetwork.KCOnline() && GameObject.Find("_KC Global Variable - do not destroy")) {
 				string url = "https://apps.example/android/ad/pread/age_gate.pl";
 				WWWForm req=new WWWForm();
 				req.AddField("y",GameObject.Find("_KC Global Variable - do not destroy").GetComponent<GlobalVariables>().ageVerifYear);

@@ -462,9 +462,15 @@ namespace JalbeNor
 						Debug.Log ("Scenes Entry_Page -> Start QuitMenu");
 					}
 					
-					if(GameObject.Find("Quit Menu"))
+					// FindObjectsOfTypeAll also finds the quit menu while it is inactive; an active one
+					// opens on Escape by itself.
+					foreach (GameObject go in Resources.FindObjectsOfTypeAll(typeof(GameObject)) as GameObject[])
 					{
-						GameObject.Find("Quit Menu").gameObject.SetActive(true);
+						if("Quit Menu" == go.name && !go.activeSelf)
+						{
+							go.SetActive(true);
+							go.GetComponent<quitMenu>().quitActive = true;
+						}
 					}
 				}
 				else if(Application.loadedLevelName != "Level_Manager" && Application.loadedLevelName !="Entry_Page" && Application.loadedLevelName !="PreAd" && Application.loadedLevelName !="PrePostAd"  && Application.loadedLevelName !="PreAdPostAd")

@@ -14,8 +14,8 @@ public class Flipper : MonoBehaviour {
 		initialPos = transform.position;
 	}
 	
-	// Update is called once per frame
-	void FixedUpdate () {
+	// Update is called once per frame, so no touch's Ended is missed
+	void Update () {
 	
 		if (Input.touches.Length > 0) {
 		

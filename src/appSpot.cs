@@ -656,7 +656,7 @@ IEnumerator createIconList ()
 					
 				}
 				
-				// Only the pulse's rect is scaled by 4, and only it is drawn under the quarter matrix.
+				// placeImage scales the rect by 4 only with the pulse on, so only then is it drawn under the quarter matrix.
 				if(IconPulseON){
 					GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(0.25F, 0.25F, 1.0F));
 				}

@@ -429,6 +429,13 @@ public class LevelPiecesTests
 			Player.Frame(Step);
 			Assert.Equal(t.up ? 45 : 0, paddle.transform.localEulerAngles.z, 1);
 		}
+		// A drag whose Ended falls on a frame with no fixed step ends too: a later swipe off the flipper raises nothing.
+		Player.Touch(on, TouchPhase.Stationary);
+		Player.Touch(on, TouchPhase.Ended, default, 1);
+		Player.Touch(off, TouchPhase.Moved, new Vector2(0, -5), 2);
+		Player.Frame(Step);
+		Player.Frames(2, Step / 2);
+		Assert.Equal(0, paddle.transform.localEulerAngles.z, 1);
 		flipper.SendMessage("Activate");
 		Assert.Equal(45, paddle.transform.localEulerAngles.z, 1);
 		Assert.True(flipper.GetComponent<Animation>().IsPlaying("Move"));

@@ -667,7 +667,7 @@ IEnumerator createIconList ()
 		// The button shares the drawn rect and matrix, so the tap area follows the pulse.
 		if (GUI.Button (rectIcon, string.Empty,myGuiStyle)) {
 			loading = true;
-			deltaTimeStamp=0;
+			deltaTimeStamp=Time.time;
 			StartCoroutine (getRedirect (myRedirectURL,myPictureName)); 
 		}
 
@@ -690,10 +690,7 @@ IEnumerator createIconList ()
 		}
 
 		if (loading) {
-			// OnGUI runs more than once a frame, so the start is stamped once and timed with Time.time.
-			if(deltaTimeStamp==0){
-				deltaTimeStamp=Time.time;
-			}
+			// OnGUI runs more than once a frame, so the wait is timed with Time.time from the tap's stamp.
 			// The spinner ends after 5 seconds, or earlier when the app resumes after opening the
 			// store link.
 			if(Time.time-deltaTimeStamp>5){

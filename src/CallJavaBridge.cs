@@ -611,8 +611,8 @@ public class CallJavaBridge : MonoBehaviour {
 				// The scale is the smaller of the two ratios, matching ScaleToFit. For example, a
 				// 540x960 image on a 1080x1920 screen gives min(2, 2) = 2. The button sizes are
 				// given in image pixels times this scale.
-				float resizeHeight = (float) screenHeight / (float) preAdImage.height;
-				float resizeWidth  = (float) screenWidth / (float) preAdImage.width;
+				float resizeHeight = (float) screenHeight / preAdImage.height;
+				float resizeWidth  = (float) screenWidth / preAdImage.width;
 				if(resizeHeight < resizeWidth){
 					myProportion = resizeHeight;
 				}else{
@@ -654,8 +654,8 @@ public class CallJavaBridge : MonoBehaviour {
 			}else{
 				
 			GUI.DrawTexture(new Rect(0, 0, screenWidth, screenHeight), preAdImage, ScaleMode.ScaleToFit, false);
-			float resizeHeight = (float) screenHeight / (float) preAdImage.height;
-			float resizeWidth  = (float) screenWidth / (float) preAdImage.width;
+			float resizeHeight = (float) screenHeight / preAdImage.height;
+			float resizeWidth  = (float) screenWidth / preAdImage.width;
 			if(resizeHeight < resizeWidth){
 					myProportion = resizeHeight;
 				}else{
@@ -709,8 +709,8 @@ public class CallJavaBridge : MonoBehaviour {
 			}
 		}
 		}else{
-			float resizeHeight = (float) screenHeight / (float) loadingImage.height;
-			float resizeWidth  = (float) screenWidth / (float) loadingImage.width;
+			float resizeHeight = (float) screenHeight / loadingImage.height;
+			float resizeWidth  = (float) screenWidth / loadingImage.width;
 			if(resizeHeight < resizeWidth){
 				myProportion = resizeHeight;
 			}else{

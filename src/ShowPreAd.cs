@@ -40,7 +40,7 @@ public class ShowPreAd : MonoBehaviour
 
 		if(Screen.width > Screen.height)
 		{
-			GUI.DrawTexture(new Rect(0,0,(float)Screen.width, (float)Screen.height), preAdImageLandscape, ScaleMode.ScaleToFit, false);
+			GUI.DrawTexture(new Rect(0,0,Screen.width, Screen.height), preAdImageLandscape, ScaleMode.ScaleToFit, false);
 			// Alpha 0 hides the button graphics but leaves them clickable.
 			GUI.color = new Color(1,1,1, 0);
 			
@@ -70,12 +70,12 @@ public class ShowPreAd : MonoBehaviour
 		}
 		else
 		{
-			GUI.DrawTexture(new Rect(0,0,(float)Screen.width, (float)Screen.height), preAdImagePortrait, ScaleMode.ScaleToFit, false);
+			GUI.DrawTexture(new Rect(0,0,Screen.width, Screen.height), preAdImagePortrait, ScaleMode.ScaleToFit, false);
 			
 			// The ScaleToFit factor is the smaller of the two ratios. For example, a 1080x1920
 			// screen showing a 540x1200 image gives min(2, 1.6) = 1.6.
-			float myProportionheight = ((float)Screen.height/(float)preAdImagePortrait.height);
-			float myProportionwidth = ((float)Screen.width/(float)preAdImagePortrait.width);
+			float myProportionheight = ((float)Screen.height/preAdImagePortrait.height);
+			float myProportionwidth = ((float)Screen.width/preAdImagePortrait.width);
 			
 			if(myProportionheight < myProportionwidth)
 			{

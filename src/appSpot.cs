@@ -507,8 +507,8 @@ IEnumerator createIconList ()
 		// Scale that fits the icon texture to the screen, taking the smaller axis ratio. Example:
 		// a 128 px icon on 1080x1920 gives min(15, 8.44) = 8.44. Margins and icon size are
 		// multiplied by it, so they depend on the texture's pixel size.
-		float proWidthDivide = (float)Screen.height / (float)(tempImage.height);
-		float proHeightDivide = (float)Screen.width / (float)(tempImage.width);
+		float proWidthDivide = (float)Screen.height / tempImage.height;
+		float proHeightDivide = (float)Screen.width / tempImage.width;
 		if (proWidthDivide < proHeightDivide) {
 			myProportion = proWidthDivide;
 		} else {
@@ -601,9 +601,9 @@ IEnumerator createIconList ()
 		} else {
 			rectIcon =	new Rect (adX, adY, (finalIconSize * myProportion), (finalIconSize * myProportion));
 		}
-		rectIconSize=(float)rectIcon.width;
-		rectIconX=(float)rectIcon.x;
-		rectIconY=(float)rectIcon.y;
+		rectIconSize=rectIcon.width;
+		rectIconX=rectIcon.x;
+		rectIconY=rectIcon.y;
 	}
 	
 	void OnGUI ()
@@ -697,8 +697,8 @@ IEnumerator createIconList ()
 				loading=false;
 			}
 
-			float proWidthDivide = (float)Screen.height / (float)(loadImage.height);
-			float proHeightDivide = (float)Screen.width / (float)(loadImage.width);
+			float proWidthDivide = (float)Screen.height / loadImage.height;
+			float proHeightDivide = (float)Screen.width / loadImage.width;
 			float propG = 0f;
 			if (proWidthDivide < proHeightDivide) {
 				propG = proWidthDivide;

@@ -375,16 +375,16 @@ IEnumerator createIconList ()
 						} else if (!System.IO.File.Exists (destinationLocal)) {
 							//not stored local
 							// get from Res
-							Object test = Resources.Load ("_QualatraBasic/as/" + myPictureName) as TextAsset;
+							Object resourceFile = Resources.Load ("_QualatraBasic/as/" + myPictureName) as TextAsset;
 					yield return new WaitForSeconds (0.1f);
 					if (debugOn) {
 							Debug.Log ("Appspot found int Resources???? _QualatraBasic/as/" + myPictureName);
 					}
-							if (test != null) {
+							if (resourceFile != null) {
 									if (debugOn) {
 											Debug.Log ("Appspot found in Resources: _QualatraBasic/as/" + myPictureName);
 									}
-									tempImage.LoadImage (((TextAsset)test).bytes);
+									tempImage.LoadImage (((TextAsset)resourceFile).bytes);
 							} else {
 									// if not in res, load from website
 									if (debugOn) {
@@ -507,12 +507,12 @@ IEnumerator createIconList ()
 		// Scale that fits the icon texture to the screen, taking the smaller axis ratio. Example:
 		// a 128 px icon on 1080x1920 gives min(15, 8.44) = 8.44. Margins and icon size are
 		// multiplied by it, so they depend on the texture's pixel size.
-		float proWidthDivide = (float)Screen.height / tempImage.height;
-		float proHeightDivide = (float)Screen.width / tempImage.width;
-		if (proWidthDivide < proHeightDivide) {
-			myProportion = proWidthDivide;
+		float heightRatio = (float)Screen.height / tempImage.height;
+		float widthRatio = (float)Screen.width / tempImage.width;
+		if (heightRatio < widthRatio) {
+			myProportion = heightRatio;
 		} else {
-			myProportion = proHeightDivide;
+			myProportion = widthRatio;
 		}
 		// Left on top
 		if (LeftTop) {
@@ -697,13 +697,13 @@ IEnumerator createIconList ()
 				loading=false;
 			}
 
-			float proWidthDivide = (float)Screen.height / loadImage.height;
-			float proHeightDivide = (float)Screen.width / loadImage.width;
+			float heightRatio = (float)Screen.height / loadImage.height;
+			float widthRatio = (float)Screen.width / loadImage.width;
 			float propG = 0f;
-			if (proWidthDivide < proHeightDivide) {
-				propG = proWidthDivide;
+			if (heightRatio < widthRatio) {
+				propG = heightRatio;
 			} else {
-				propG = proHeightDivide;
+				propG = widthRatio;
 			}
 			GUI.color = new Color (1, 1, 1, 1);
 			Matrix4x4 bak = GUI.matrix;	

@@ -129,13 +129,13 @@ public class appSpotPreDownload : MonoBehaviour
 			WWWForm form = new WWWForm();
 			// Query arrives as "key=value&key=value". Pieces with an empty key, such as after a
 			// trailing '&', are skipped.
-			string[] sArray = postQuery.Split('&');
-			foreach (string sx in sArray) 
+			string[] queryPairs = postQuery.Split('&');
+			foreach (string pair in queryPairs) 
 			{
-			 	string[] sArray2 = sx.Split('=');
-			 	if (sArray2[0] != string.Empty)
+			 	string[] keyValue = pair.Split('=');
+			 	if (keyValue[0] != string.Empty)
 			 	{
-			 		form.AddField(sArray2[0], sArray2[1]);
+			 		form.AddField(keyValue[0], keyValue[1]);
 			 	}
 			}
 			form.AddField("pl", "y");		//Send info to backend, to know, this is from a preinstalled app

@@ -418,17 +418,17 @@ public class qualatraInterstitial : MonoBehaviour {
 		grObjects = GameObject.FindObjectsOfType(typeof(GraphicRaycaster)) as GraphicRaycaster[];	
 		if(grObjects != null && grObjects.Length > 0){
 			
-			int tC = 0;
+			int index = 0;
 			
 			foreach (GraphicRaycaster grObject in grObjects) {
 
 				if(grObject.enabled == true){
 					grObject.enabled = false;
 				}else{
-					grObjects[tC] = null;
+					grObjects[index] = null;
 				}
 				
-				tC++;
+				index++;
 			}
 		}
 	}
@@ -608,9 +608,9 @@ public class qualatraInterstitial : MonoBehaviour {
 
 		WWWForm wwwf = new WWWForm();	
 		
-		string packageName = GameObject.Find("_KC Global Variable - do not destroy").GetComponent<GlobalVariables>().global_app_query;
+		string appQuery = GameObject.Find("_KC Global Variable - do not destroy").GetComponent<GlobalVariables>().global_app_query;
 		
-		string[] qualatraQueryParts = packageName.Split ("&"[0]);
+		string[] qualatraQueryParts = appQuery.Split ("&"[0]);
 		foreach (string part in qualatraQueryParts) {
 			string[] qualatraQuery = part.Split ("="[0]);
 			if (qualatraQuery[0] != string.Empty) {
@@ -631,9 +631,7 @@ public class qualatraInterstitial : MonoBehaviour {
 		}
 		
 		if (kcWebRetrieveText.error == null) {
-			string fuu = kcWebRetrieveText.textResult;
-
-			Application.OpenURL(fuu.ToString().Replace("/?", "?"));
+			Application.OpenURL(kcWebRetrieveText.textResult.Replace("/?", "?"));
 
 		} 
 		

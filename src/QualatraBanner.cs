@@ -266,22 +266,22 @@ public class QualatraBanner : MonoBehaviour
 
 		// imageHeight is never zero here: OnGUI calls this only when imageHeight > 0, and
 		// imageWidth is set together with it from the same texture.
-		float prop1 = sHeigth / imageHeight;
-		float prop2 = sWidth / imageWidth;
+		float heightRatio = sHeigth / imageHeight;
+		float widthRatio = sWidth / imageWidth;
 
 		// In landscape the image width is divided into the screen height, so the banner always
 		// scales to the shorter side. Example: at 1080x1920 with a 320x50 image, the ratios are
 		// 38.4 and 3.375, so the proportion is 3.375 and the banner is 1080 pixels wide. At
 		// 1920x1080 the result is again 3.375.
 		if (sHeigth < sWidth) {
-			prop1 = sHeigth / imageWidth;
-			prop2 = sWidth / imageHeight;
+			heightRatio = sHeigth / imageWidth;
+			widthRatio = sWidth / imageHeight;
 		}
 
-		if (prop1 < prop2) {
-			myProportion = prop1;
+		if (heightRatio < widthRatio) {
+			myProportion = heightRatio;
 		} else {
-			myProportion = prop2;
+			myProportion = widthRatio;
 		}
 
 
@@ -388,7 +388,7 @@ public class QualatraBanner : MonoBehaviour
 			GUIStyle labelStyle = new GUIStyle ();
 			// The font size is 2.5% of the smaller screen side, using integer division. At
 			// 1080x1920 it is min(27, 48) = 27.
-			labelStyle.fontSize = (int)Mathf.Min (Mathf.FloorToInt ((float)((Screen.width * 25) / 1000)), Mathf.FloorToInt ((float)((Screen.height * 25) / 1000)));
+			labelStyle.fontSize = Mathf.Min (Mathf.FloorToInt ((Screen.width * 25) / 1000), Mathf.FloorToInt ((Screen.height * 25) / 1000));
 			labelStyle.normal.textColor = new Color (0.9f, 0.9f, 0.9f, 1.0f);
 			GUI.color = new Color (1f, 1f, 1f, 0.5f);
 			if (MiddleBottom) {
@@ -447,9 +447,8 @@ public class QualatraBanner : MonoBehaviour
 		}
 
 		if (myCachedLocalConnection.error == null) {
-			string sresult = myCachedLocalConnection.textResult;			
 			// "/?" in the returned link is turned into "?" before it is opened.
-			Application.OpenURL (sresult.ToString().Replace("/?","?"));
+			Application.OpenURL (myCachedLocalConnection.textResult.Replace("/?","?"));
 		}		
 
 		myCachedLocalConnection.destroyInstance ();

@@ -58,8 +58,8 @@ public class socialNetworksIcon : MonoBehaviour
 
     private void Start()
     {
-        iconHeight = (float) facebookIcon.height;
-        iconWidth = (float) facebookIcon.width;
+        iconHeight = facebookIcon.height;
+        iconWidth = facebookIcon.width;
 
         // Without the global object premiumApp stays false, so the button is shown.
         if (GameObject.Find("_KC Global Variable - do not destroy"))
@@ -78,8 +78,8 @@ public class socialNetworksIcon : MonoBehaviour
 
     private void createIcon()
     {
-        sWidth = (float) Screen.width;
-        sHeigth = (float) Screen.height;
+        sWidth = Screen.width;
+        sHeigth = Screen.height;
         float dpi = Screen.dpi;
 
         // Screen.dpi is 0 when the platform cannot report it; the fallback avoids dividing by zero
@@ -116,22 +116,22 @@ public class socialNetworksIcon : MonoBehaviour
         }
 
         iconSize = tempIconSize;
-        sWidth = (float) Screen.width;
-        sHeigth = (float) Screen.height;
+        sWidth = Screen.width;
+        sHeigth = Screen.height;
         placingx = sWidth/2f;
         placingy = sHeigth/2f;
         // Scale is the smaller of the screen-to-texture ratios, so margins and iconSize are in
         // texture-relative units, e.g. 1080 / 128 = 8.4375.
-        float num = Screen.height/iconHeight;
-        float num2 = Screen.width/iconWidth;
+        float heightRatio = Screen.height/iconHeight;
+        float widthRatio = Screen.width/iconWidth;
 
-        if (num < num2)
+        if (heightRatio < widthRatio)
         {
-            myProportion = num;
+            myProportion = heightRatio;
         }
         else
         {
-            myProportion = num2;
+            myProportion = widthRatio;
         }
 
         // If several position flags are set, the last one checked wins; with none set, adX and adY

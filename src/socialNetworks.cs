@@ -102,43 +102,43 @@ public class socialNetworks : MonoBehaviour
 
         // Screen size divided by dpi times 25.4 gives millimetres, so this diagonal is in mm, not
         // inches; e.g. 1920x1080 at 300 dpi gives about 187.
-        float diagInch = Mathf.Sqrt(Mathf.Pow((sWidth * 25.4f / ahDpi), 2) + Mathf.Pow((sHeigth * 25.4f / ahDpi), 2));
+        float diagonalPhysicalSize = Mathf.Sqrt(Mathf.Pow((sWidth * 25.4f / ahDpi), 2) + Mathf.Pow((sHeigth * 25.4f / ahDpi), 2));
 
         float setImageSize = imageSize;
 
         // Each later test overrides the earlier ones, so only the largest threshold passed
         // applies; e.g. 450 ends at imageSize / 1.9.
-        if (diagInch > 200)
+        if (diagonalPhysicalSize > 200)
         {
             setImageSize = imageSize / 1.5f;
         }
 
-        if (diagInch > 250)
+        if (diagonalPhysicalSize > 250)
         {
             setImageSize = imageSize / 1.7f;
         }
 
-        if (diagInch > 300)
+        if (diagonalPhysicalSize > 300)
         {
             setImageSize = imageSize / 1.8f;
         }
 
-        if (diagInch > 400)
+        if (diagonalPhysicalSize > 400)
         {
             setImageSize = imageSize / 1.9f;
         }
 
-        if (diagInch > 500)
+        if (diagonalPhysicalSize > 500)
         {
             setImageSize = imageSize / 2f;
         }
 
-        if (diagInch > 600)
+        if (diagonalPhysicalSize > 600)
         {
             setImageSize = imageSize / 2.2f;
         }
 
-        if (diagInch > 800)
+        if (diagonalPhysicalSize > 800)
         {
             setImageSize = imageSize / 2.5f;
         }
@@ -157,19 +157,19 @@ public class socialNetworks : MonoBehaviour
 
         // The smaller of the height and width ratios is used so the background fits the screen on
         // both axes.
-        float horizontalproportion = (float)Screen.height / (float)imageBackground.height;
-        float verticalproportion = (float)Screen.width / (float)imageBackground.width;
+        float heightProportion = (float)Screen.height / imageBackground.height;
+        float widthProportion = (float)Screen.width / imageBackground.width;
 
         imageSizeY = imageBackground.height / 2f * imageSize;
         imageSizeX = imageBackground.width / 2f * imageSize;
 
-        if (horizontalproportion < verticalproportion)
+        if (heightProportion < widthProportion)
         {
-            myProportion = horizontalproportion;
+            myProportion = heightProportion;
         }
         else
         {
-            myProportion = verticalproportion;
+            myProportion = widthProportion;
         }
 
         createImage();
@@ -540,51 +540,51 @@ public class socialNetworks : MonoBehaviour
 
     IEnumerator getRedirect(string url)
     {
-        WWWForm encrypter = new WWWForm();
+        WWWForm form = new WWWForm();
 
         if (GameObject.Find("_KC Global Variable - do not destroy") != null)
         {
             // split string for wwwform
-            string thisOne = GameObject.Find("_KC Global Variable - do not destroy").GetComponent<GlobalVariables>().global_app_query;
+            string appQuery = GameObject.Find("_KC Global Variable - do not destroy").GetComponent<GlobalVariables>().global_app_query;
             // Expects key=value pairs joined by &; a pair without = throws on bparts[1], and empty
             // keys are skipped.
-            string[] parts = thisOne.Split(new string[] { "&" }, System.StringSplitOptions.None);
+            string[] parts = appQuery.Split(new string[] { "&" }, System.StringSplitOptions.None);
             foreach (string element in parts)
             {
                 string[] bparts = element.Split(new string[] { "=" }, System.StringSplitOptions.None);
                 if (bparts[0] != string.Empty)
                 {
-                    encrypter.AddField(bparts[0], bparts[1]);
+                    form.AddField(bparts[0], bparts[1]);
                 }
             }
         }
 
 
-        encrypter.AddField("pl", "y");
-        encrypter.AddField("os", "android");
-        encrypter.AddField("appquitmenu", "appquitmenu");
+        form.AddField("pl", "y");
+        form.AddField("os", "android");
+        form.AddField("appquitmenu", "appquitmenu");
 
-        QualatraWeb.KCWeb kug = QualatraWeb.KCWeb.Instance;
+        QualatraWeb.KCWeb kcweb = QualatraWeb.KCWeb.Instance;
 
         // connect data and get url
-        kug.retrieveText(url, encrypter, 5f, 15f);
+        kcweb.retrieveText(url, form, 5f, 15f);
 
         // Waits each frame until the request reports done; if it never does, this coroutine never
         // ends.
-        while (!kug.status)
+        while (!kcweb.status)
         {
             yield return null;
         }
 
-        if (kug.error == null)
+        if (kcweb.error == null)
         {
 
             // The returned text is opened as a URL, with "/?" collapsed to "?".
-            Application.OpenURL(kug.textResult.ToString().Replace("/?", "?"));
+            Application.OpenURL(kcweb.textResult.ToString().Replace("/?", "?"));
 
         }//else do nothing with the error
 
         // Released whether or not the request failed.
-        kug.destroyInstance();
+        kcweb.destroyInstance();
     }
 }

@@ -551,12 +551,12 @@ public class OptimizeScreen : MonoBehaviour {
 			if(showOptimize){
 				// Scales by the smaller ratio so the image fits both dimensions, then draws it at
 				// one fifth of that size.
-				float myTexture1 = GUIheight/loadImage.height;
-				float myTexture2 = GUIwidth/loadImage.width;
-				if(myTexture1 < myTexture2){
-					myProportion = myTexture1;
+				float heightRatio = GUIheight/loadImage.height;
+				float widthRatio = GUIwidth/loadImage.width;
+				if(heightRatio < widthRatio){
+					myProportion = heightRatio;
 				}else{
-					myProportion = myTexture2;
+					myProportion = widthRatio;
 				}
 				Matrix4x4 matrixBackup = GUI.matrix;
 				// Steps the spinner 30 degrees every 0.1 s of real time, independent of frame

@@ -77,8 +77,8 @@ public class loadingActivityIndicator : MonoBehaviour
 		{
 			
 			//define Proportions	
-			float hProportion = ((float)Screen.height) / ((float)loadImage.height);
-			float wProportion = ((float)Screen.width) / ((float)loadImage.width);
+			float hProportion = ((float)Screen.height) / loadImage.height;
+			float wProportion = ((float)Screen.width) / loadImage.width;
 			
 			// Use the smaller ratio so the image fits both screen sides. For example, a 1920x1080
 			// screen and a 256x256 image give 4.22 and 7.5, so 4.22 is used and the image is drawn

@@ -88,43 +88,43 @@ public class quitMenu : MonoBehaviour {
     // Picks the smaller of the two screen-to-texture ratios so the background fits both axes. For
     // example, a 1920x1080 screen with a 400x200 image gives 1080/200=5.4 and 1920/400=4.8, so 4.8
     // is used.
-    var w_ratio = (float)Screen.height / (float)imageBackground.height;
-    var h_ratio = (float)Screen.width / (float)imageBackground.width;
-    if (w_ratio < h_ratio) {
-      myProportion = w_ratio;
+    var heightRatio = (float)Screen.height / imageBackground.height;
+    var widthRatio = (float)Screen.width / imageBackground.width;
+    if (heightRatio < widthRatio) {
+      myProportion = heightRatio;
     } else {
-      myProportion = h_ratio;
+      myProportion = widthRatio;
     }
     var myDPI = Screen.dpi;
     // Screen.dpi returns 0 when the DPI is unknown, and 300 stands in to avoid dividing by zero.
     if (myDPI == 0) {
       myDPI = 300f;
     }
-    // Despite the name, this is the diagonal in millimetres (pixels*25.4/dpi). A 1080x1920 screen
+    // This is the diagonal in millimetres (pixels*25.4/dpi). A 1080x1920 screen
     // at 300 dpi gives about 187, so the image is not shrunk.
-    var myDiagonalInch = Mathf.Sqrt (Mathf.Pow ((sWidth * 25.4f) / myDPI, 2) + Mathf.Pow ((sHeigth * 25.4f) / myDPI, 2));
+    var myDiagonalMm = Mathf.Sqrt (Mathf.Pow ((sWidth * 25.4f) / myDPI, 2) + Mathf.Pow ((sHeigth * 25.4f) / myDPI, 2));
     var tempImageSize = imageSize;
     // These thresholds must stay in ascending order, because each later, larger one overwrites the
     // divisor. Bigger physical screens therefore get a smaller relative image.
-    if (myDiagonalInch > 200) {
+    if (myDiagonalMm > 200) {
       tempImageSize = imageSize / 1.5f;
     }
-    if (myDiagonalInch > 250) {
+    if (myDiagonalMm > 250) {
       tempImageSize = imageSize / 1.7f;
     }
-    if (myDiagonalInch > 300) {
+    if (myDiagonalMm > 300) {
       tempImageSize = imageSize / 1.8f;
     }
-    if (myDiagonalInch > 400) {
+    if (myDiagonalMm > 400) {
       tempImageSize = imageSize / 1.9f;
     }
-    if (myDiagonalInch > 500) {
+    if (myDiagonalMm > 500) {
       tempImageSize = imageSize / 2f;
     }
-    if (myDiagonalInch > 600) {
+    if (myDiagonalMm > 600) {
       tempImageSize = imageSize / 2.2f;
     }
-    if (myDiagonalInch > 800) {
+    if (myDiagonalMm > 800) {
       tempImageSize = imageSize / 2.5f;
     }
     // In the editor, simulation keeps the unshrunk size so the layout matches a phone rather than
@@ -265,14 +265,14 @@ public class quitMenu : MonoBehaviour {
         if (GameObject.Find ("QuitController")) {
           Destroy (GameObject.Find ("QuitController"));
         }
-        var t = 0f;
+        var loadDelay = 0f;
         if (GameObject.Find ("QualatraVideoAds")) {
           if (GameObject.Find ("QualatraVideoAds").GetComponent<AdPlayer> ().AdColonyActive || GameObject.Find ("QualatraVideoAds").GetComponent<AdPlayer> ().AdColonyActive) {
             GameObject.Find ("QualatraVideoAds").SendMessage ("KillAllAds", gameObject);
           }
           // Waits 2 real seconds before the scene load when the ad object exists, so ad teardown
           // can finish.
-          t = 2f;
+          loadDelay = 2f;
         }
         if (GameObject.Find ("Rate It Automatic")) {
           // When the auto-rating object takes over the quit, the scene load is skipped here.
@@ -281,7 +281,7 @@ public class quitMenu : MonoBehaviour {
             return;
           }
         }
-        StartCoroutine (waitLoadScene (t));
+        StartCoroutine (waitLoadScene (loadDelay));
       }
       if (GUI.Button (new Rect (adX + 88 * myProportion * imageSize, adY + 68 * myProportion * imageSize, 80f * myProportion * imageSize, 56f * myProportion * imageSize), "more")) {
         if (savedTimeScale > 0.0f) {
@@ -426,10 +426,10 @@ public class quitMenu : MonoBehaviour {
       // Each "key=value" pair of the global query is sent as a form field. A pair with no "=" but
       // a non-empty key would index past the array.
       string[] i_querySplit = i_query.Split ("&" [0]);
-      foreach (string s in i_querySplit) {
-        string[] ss = s.Split ("=" [0]);
-        if (ss [0] != string.Empty) {
-          myForm.AddField (ss [0], ss [1]);
+      foreach (string pair in i_querySplit) {
+        string[] keyValue = pair.Split ("=" [0]);
+        if (keyValue [0] != string.Empty) {
+          myForm.AddField (keyValue [0], keyValue [1]);
         }
       }
 	}

@@ -91,8 +91,8 @@ public class quitMenuTest : MonoBehaviour
 		
 		// Fit scale as in ShowPreAd, using the smaller ratio so the panel keeps the texture's
 		// proportions.
-		float myProportionheight = ((float)Screen.height/(float)imageBackground.height);
-		float myProportionwidth = ((float)Screen.width/(float)imageBackground.width);
+		float myProportionheight = ((float)Screen.height/imageBackground.height);
+		float myProportionwidth = ((float)Screen.width/imageBackground.width);
 		
 		imageSizeY = (imageBackground.height/2f)*imageSize;
 		imageSizeX = (imageBackground.width/2f)*imageSize;

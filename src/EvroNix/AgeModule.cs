@@ -47,20 +47,20 @@ namespace EvroNix {
 			int range = _currentYear - LAST_YEAR;
 
 			for (int i = 0; i < range; i++) {
-				GameObject obj = Instantiate(cellYearPrefab) as GameObject;
+				GameObject cellObject = Instantiate(cellYearPrefab);
 				// SetParent keeps world position by default, so the prefab's local scale is copied
 				// back afterwards.
-				obj.GetComponent<RectTransform> ().SetParent (this.content.transform);
-				obj.name = "YEAR " + (_currentYear - i);
-				obj.transform.localScale = cellYearPrefab.transform.localScale;
+				cellObject.GetComponent<RectTransform> ().SetParent (this.content.transform);
+				cellObject.name = "YEAR " + (_currentYear - i);
+				cellObject.transform.localScale = cellYearPrefab.transform.localScale;
 
-				_cellYear = obj.GetComponent<CellYear> ();
+				_cellYear = cellObject.GetComponent<CellYear> ();
 				_cellYear.year = _currentYear - i;
 
 				this.cells.Add (_cellYear);
 
 				// The first child of each cell must carry the Text component that shows the year.
-				obj.transform.GetChild (0).GetComponent<Text> ().text = (_currentYear - i).ToString ();
+				cellObject.transform.GetChild (0).GetComponent<Text> ().text = (_currentYear - i).ToString ();
 			}
 
 

@@ -45,7 +45,7 @@ public class CreateObjects : MonoBehaviour {
 			{
 				if (oneObjects != null)
 				{
-				GameObject objectUsed = GameObject.Instantiate(oneObjects) as GameObject;
+				GameObject objectUsed = GameObject.Instantiate(oneObjects);
 				objectUsed.transform.parent = this.transform;
 				}
 			}

@@ -18,7 +18,7 @@ public class NutManager : MonoBehaviour {
 		
 		//Initial instantition of nuts
 		for(int i = 0; i < maxNutsInGame; i++) {
-			GameObject go = Instantiate(nutPrefab) as GameObject;
+			GameObject go = Instantiate(nutPrefab);
 			go.transform.parent = this.transform;
 			go.SetActive(false);
 			copyNuts.Add(go);
@@ -72,7 +72,7 @@ public class NutManager : MonoBehaviour {
 	}
 	
 	void InstantiateNut() {
-		GameObject go = Instantiate(nutPrefab) as GameObject;
+		GameObject go = Instantiate(nutPrefab);
 		go.transform.parent = this.transform;
 		go.SetActive(false);
 		copyNuts.Add(go);

@@ -20,8 +20,8 @@ public class SidePlanesUI : MonoBehaviour
 	{
 		// Any instance beyond the first destroys itself, but this Awake still registers the scene
 		// listener before the destroy takes effect.
-		Object[] obj = FindObjectsOfType(GetType());
-		if (obj.Length >= 2)
+		Object[] instances = FindObjectsOfType(GetType());
+		if (instances.Length >= 2)
 		{
 			Object.Destroy(gameObject);
 		}
@@ -62,9 +62,9 @@ public class SidePlanesUI : MonoBehaviour
 	}
 
 
-	void OnSceneWasSwitched(Scene scene1 , Scene scene2 )
+	void OnSceneWasSwitched(Scene previousScene , Scene newScene )
 	{
-		OnMyLevelWasLoaded(scene2.buildIndex);
+		OnMyLevelWasLoaded(newScene.buildIndex);
 	}
 
 	void OnDestroy()

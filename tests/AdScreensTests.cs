@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>P3 banner, P4 app spot, P5 interstitial, P6 no-connection ad, against the ad server stand-in.</summary>
+/// <summary>The banner, the app spot, the interstitial and the no-connection ad, against the ad server stand-in.</summary>
 public class AdScreensTests
 {
 	static GlobalVariables Globals(bool premium = false, bool family = false)

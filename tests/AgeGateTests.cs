@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>P2 the age gate.</summary>
+/// <summary>The age gate.</summary>
 public class AgeGateTests
 {
 	/// <summary>The gate canvas as scene 0 holds it: the year list, its cell prefab, Play and the scrollbar.</summary>

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>P10 to P13: the rating prompt, the social menu, the screen optimizer and the loading spinner.</summary>
+/// <summary>The rating prompt, the social menu, the screen optimizer and the loading spinner.</summary>
 public class KitScreensTests
 {
 	const string GlobalName = "_KC Global Variable - do not destroy";
@@ -32,7 +32,7 @@ public class KitScreensTests
 		Player.Frame();
 	}
 
-	// ----- P10 -----
+	// ----- the rating prompt -----
 
 	/// <summary>The rating canvas with every panel, text and overlay its inspector holds, a quit menu, and the quit scene (1).</summary>
 	static RateItAutomatic RatingScene(Action<RateItAutomatic> set = null, Player.Settings settings = null)
@@ -174,7 +174,7 @@ public class KitScreensTests
 		Assert.Equal(posts, AdServer.Got("rating.pl"));
 	}
 
-	// ----- P11 -----
+	// ----- the social menu -----
 
 	/// <summary>The social icon at the top left and the menu (a 500x260 image) in the middle, with a blocker before a camera
 	/// looking along -Z if rayban; the menu is open after it returns.</summary>
@@ -247,7 +247,7 @@ public class KitScreensTests
 		Assert.Equal(opens != null, AdServer.Got("more_apps.pl"));
 	}
 
-	// ----- P12 -----
+	// ----- the screen optimizer -----
 
 	static OptimizeScreen Optimizer()
 	{
@@ -348,7 +348,7 @@ public class KitScreensTests
 		Assert.Empty(Object.FindObjectsOfType<Rigidbody>());
 	}
 
-	// ----- P13 -----
+	// ----- the loading spinner -----
 
 	[Fact]
 	public void Loading_indicator_spins_while_a_level_loads_and_one_copy_survives_scene_loads()

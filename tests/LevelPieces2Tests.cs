@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>G10–G17: the game's level pieces, second half.</summary>
+/// <summary>The game's level pieces, second half: the fire trap, the mixer, the moving platform, the squirrel and its nuts, the tutorial, the camera, the background and the restart button.</summary>
 public class LevelPieces2Tests
 {
 	/// <summary>A ball as a level holds it: Shadow and Model (Animator) children, the Model's second child the visible mesh.</summary>

@@ -4,7 +4,7 @@ using QualatraLevelCompleted;
 using UnityEngine;
 using Xunit;
 
-/// <summary>G1-G9: the game's level pieces.</summary>
+/// <summary>The game's level pieces: the ball pool, the baby, the cookie, the game manager, the blowers, the cog wheel, the conveyor belt, the crate and the flipper.</summary>
 public class LevelPiecesTests
 {
 	const float Step = 0.02f;

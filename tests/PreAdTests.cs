@@ -60,7 +60,7 @@ static class PreAd
 	}
 }
 
-/// <summary>P1 CallJavaBridge (pre-ad and post-ad), P14 ShowPreAd, P15 PostPreAdWindowsPhone and CalliOSPreAd_v2.</summary>
+/// <summary>CallJavaBridge (pre-ad and post-ad), ShowPreAd, PostPreAdWindowsPhone and CalliOSPreAd_v2.</summary>
 public class PreAdTests : IDisposable
 {
 	// ShowPreAd kills the process in OnApplicationQuit, which the next player start would send.

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>P7 quitMenu, P8 quitMenuTest, P9 JalbeNor.QuitButtonController.</summary>
+/// <summary>quitMenu, quitMenuTest and JalbeNor.QuitButtonController.</summary>
 public class QuitTests
 {
 	static readonly string[] Names = { "PreAdPostAd", "Entry_Page", "Level_Manager", "Game", "Entry_Page and Level_Manager" };

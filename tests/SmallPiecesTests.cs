@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>G18: the small pieces, each its own job.</summary>
+/// <summary>The small pieces, each on its own.</summary>
 public class SmallPiecesTests
 {
 	[Fact]

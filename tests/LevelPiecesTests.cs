@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The game's level pieces: the ball pool, the baby, the cookie, the game manager, the blowers, the cog wheel, the conveyor belt, the crate and the flipper.</summary>
-public class LevelPiecesTests
+public partial class LevelPiecesTests
 {
 	const float Step = 0.02f;
 	static GameManager manager;

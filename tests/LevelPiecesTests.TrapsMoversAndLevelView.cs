@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The game's level pieces, second half: the fire trap, the mixer, the moving platform, the squirrel and its nuts, the tutorial, the camera, the background and the restart button.</summary>
-public class LevelPieces2Tests
+/// <summary>The game's level pieces, second half: traps and movers (the fire trap, the mixer, the moving platform, the squirrel and its nuts) and the level's view (the tutorial, the camera, the background and the restart button).</summary>
+public partial class LevelPiecesTests
 {
 	/// <summary>A ball as a level holds it: Shadow and Model (Animator) children, the Model's second child the visible mesh.</summary>
 	static GameObject Ball(Vector3 at, bool dynamic)

@@ -102,29 +102,29 @@ public class quitMenu : MonoBehaviour {
     }
     // This is the diagonal in millimetres (pixels*25.4/dpi). A 1080x1920 screen
     // at 300 dpi gives about 187, so the image is not shrunk.
-    var myDiagonalMm = Mathf.Sqrt (Mathf.Pow ((sWidth * 25.4f) / myDPI, 2) + Mathf.Pow ((sHeigth * 25.4f) / myDPI, 2));
+    var diagonalPhysicalSize = Mathf.Sqrt (Mathf.Pow ((sWidth * 25.4f) / myDPI, 2) + Mathf.Pow ((sHeigth * 25.4f) / myDPI, 2));
     var tempImageSize = imageSize;
     // These thresholds must stay in ascending order, because each later, larger one overwrites the
     // divisor. Bigger physical screens therefore get a smaller relative image.
-    if (myDiagonalMm > 200) {
+    if (diagonalPhysicalSize > 200) {
       tempImageSize = imageSize / 1.5f;
     }
-    if (myDiagonalMm > 250) {
+    if (diagonalPhysicalSize > 250) {
       tempImageSize = imageSize / 1.7f;
     }
-    if (myDiagonalMm > 300) {
+    if (diagonalPhysicalSize > 300) {
       tempImageSize = imageSize / 1.8f;
     }
-    if (myDiagonalMm > 400) {
+    if (diagonalPhysicalSize > 400) {
       tempImageSize = imageSize / 1.9f;
     }
-    if (myDiagonalMm > 500) {
+    if (diagonalPhysicalSize > 500) {
       tempImageSize = imageSize / 2f;
     }
-    if (myDiagonalMm > 600) {
+    if (diagonalPhysicalSize > 600) {
       tempImageSize = imageSize / 2.2f;
     }
-    if (myDiagonalMm > 800) {
+    if (diagonalPhysicalSize > 800) {
       tempImageSize = imageSize / 2.5f;
     }
     // In the editor, simulation keeps the unshrunk size so the layout matches a phone rather than
@@ -445,7 +445,7 @@ public class quitMenu : MonoBehaviour {
     if (kcweb.error == null) {
       // Opens the returned URL after collapsing "/?" into "?". Errors skip opening, and the
       // instance is destroyed either way.
-      Application.OpenURL (kcweb.textResult.ToString ().Replace ("/?", "?"));
+      Application.OpenURL (kcweb.textResult.Replace ("/?", "?"));
     }
     kcweb.destroyInstance ();
   }

@@ -580,7 +580,7 @@ public class socialNetworks : MonoBehaviour
         {
 
             // The returned text is opened as a URL, with "/?" collapsed to "?".
-            Application.OpenURL(kcweb.textResult.ToString().Replace("/?", "?"));
+            Application.OpenURL(kcweb.textResult.Replace("/?", "?"));
 
         }//else do nothing with the error
 

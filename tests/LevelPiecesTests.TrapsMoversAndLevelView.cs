@@ -7,7 +7,7 @@ using Xunit;
 public partial class LevelPiecesTests
 {
 	/// <summary>A ball as a level holds it: Shadow and Model (Animator) children, the Model's second child the visible mesh.</summary>
-	static GameObject Ball(Vector3 at, bool dynamic)
+	static GameObject BallWithModel(Vector3 at, bool dynamic)
 	{
 		var ball = new GameObject("BallWithModel") { tag = "AffectedByWind" };
 		ball.transform.position = at;
@@ -51,7 +51,7 @@ public partial class LevelPiecesTests
 			fire.AddComponent<FireCol>().friedBall = Player.Prefab(new GameObject("Fried"));
 			var t = trap.AddComponent<FireTrap>();
 			t.emitter = flames; t.startDelay = 1; t.activeTime = 1; t.unactiveTime = 2;
-			ball = Ball(new Vector3(3, 0, 0), false);
+			ball = BallWithModel(new Vector3(3, 0, 0), false);
 		});
 		Player.Run(0.9f);
 		Assert.False(flames.emit || anim.IsPlaying("Move1"));
@@ -89,7 +89,7 @@ public partial class LevelPiecesTests
 			mixer.shootZone.rotation = Quaternion.Euler(0, 90, 0);
 			mixer.shootForce = 10;
 			go.AddComponent<MixerEntryZone>().mixer = mixer;
-			ball = Ball(new Vector3(0, 2, 0), true);
+			ball = BallWithModel(new Vector3(0, 2, 0), true);
 		});
 		var body = ball.GetComponent<Rigidbody>();
 		Assert.True(Player.RunUntil(() => body.isKinematic, 1));
@@ -213,7 +213,7 @@ public partial class LevelPiecesTests
 		crate.AddComponent<Rigidbody>();
 		var c = crate.AddComponent<Crate>();
 		c.debrisParticle = c.debrisParticleExplode = Player.Prefab(new GameObject("Debris"));
-		Ball(new Vector3(0, 5, 0), false);
+		BallWithModel(new Vector3(0, 5, 0), false);
 		Host.Box("Lever", new Vector3(3.5f, -5, 0), new Vector3(2, 2, 1));
 	}
 
@@ -259,7 +259,7 @@ public partial class LevelPiecesTests
 		Transform ball = null, follower = null, still = null;
 		Host.Scene(() =>
 		{
-			ball = Ball(new Vector3(20, 1, 0), false).transform;
+			ball = BallWithModel(new Vector3(20, 1, 0), false).transform;
 			var m = Host.Camera().gameObject.AddComponent<CameraMovement>();
 			m.minMaxX = new Vector2(-5, 5);
 			m.minMaxY = new Vector2(-3, 3);

@@ -157,19 +157,19 @@ public class socialNetworks : MonoBehaviour
 
         // The smaller of the height and width ratios is used so the background fits the screen on
         // both axes.
-        float heightProportion = (float)Screen.height / imageBackground.height;
-        float widthProportion = (float)Screen.width / imageBackground.width;
+        float heightRatio = (float)Screen.height / imageBackground.height;
+        float widthRatio = (float)Screen.width / imageBackground.width;
 
         imageSizeY = imageBackground.height / 2f * imageSize;
         imageSizeX = imageBackground.width / 2f * imageSize;
 
-        if (heightProportion < widthProportion)
+        if (heightRatio < widthRatio)
         {
-            myProportion = heightProportion;
+            myProportion = heightRatio;
         }
         else
         {
-            myProportion = widthProportion;
+            myProportion = widthRatio;
         }
 
         createImage();
